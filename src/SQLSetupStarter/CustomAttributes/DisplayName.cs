@@ -1,0 +1,9 @@
+namespace Siemens.SQLStarter.CustomAttributes 
+{
+    using System;
+
+    public class DisplayName : Attribute
+    {
+        public string Name { get; set; }
+    }
+}
