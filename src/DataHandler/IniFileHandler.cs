@@ -1,6 +1,6 @@
 using System;
 using System.Reflection;
-using Siemens.SQLStarter.Dependency.Logger.Log;
+using static Siemens.SQLStarter.Dependency.Logger.Log;
 using Siemens.SQLStarter.Dependency.Logger;
 using Siemens.SQLStarter.Diagnostics;
 using Siemens.SQLStarter.ExceptionHandler;
@@ -60,7 +60,7 @@ namespace Siemens.SQLStarter.DataHandler
                       m_Logger.LogMessage(LogTypes.MSG_ERROR, MethodBase.GetCurrentMethod().Name, "IniFile Exception - Deserilaizing of Section Parameters Failed - " + ExceptionInfo.GetFormattedExceptionMessage(e));
                   }
 
-                catch (System.IO.FileLoadException e)
+                catch (global::System.IO.FileLoadException e)
                   {
                       m_Logger.LogMessage(LogTypes.MSG_ERROR, MethodBase.GetCurrentMethod().Name, "IniFile Exception - Deserilaizing of Section Parameters Failed - " + ExceptionInfo.GetFormattedExceptionMessage(e));
                   }

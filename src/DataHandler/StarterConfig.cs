@@ -2,7 +2,7 @@ using System.Reflection;
 using Siemens.SQLStarter.DataHandler;
 using Siemens.SQLStarter.Diagnostics;
 using Siemens.SQLStarter.ExceptionHandler;
-using Siemens.SQLStarter.Dependency.Logger.Log;
+using static Siemens.SQLStarter.Dependency.Logger.Log;
 using Siemens.SQLStarter.Dependency.Logger;
 
 namespace Siemens.SQLStarter.Data

@@ -2,7 +2,7 @@ using System;
 using System.Reflection;
 using System.Security;
 using Siemens.SQLStarter.Dependency.Logger;
-using Siemens.SQLStarter.Dependency.Logger.Log;
+using static Siemens.SQLStarter.Dependency.Logger.Log;
 using Siemens.SQLStarter.ExceptionHandler;
 using System.Security.Principal;
 using System.ComponentModel;

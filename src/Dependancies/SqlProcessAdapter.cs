@@ -2,7 +2,7 @@ using System;
 using System.Diagnostics;
 using System.Reflection;
 using Siemens.SQLStarter.Dependency.Logger;
-using Siemens.SQLStarter.Dependency.Logger.Log;
+using static Siemens.SQLStarter.Dependency.Logger.Log;
 using Siemens.SQLStarter.ExceptionHandler;
 
 namespace Siemens.SQLStarter.Dependency.ProcessInfo
@@ -54,7 +54,7 @@ namespace Siemens.SQLStarter.Dependency.ProcessInfo
                                           "Process Exit Code  :   " + process.ExitCode);
                       return process.ExitCode;
                   }
-                catch (System.ComponentModel.Win32Exception e)
+                catch (global::System.ComponentModel.Win32Exception e)
                   {
                       m_Logger.LogMessage(LogTypes.MSG_INFORMATION, MethodBase.GetCurrentMethod().Name,
                                           "Win32 Exception occured" + ExceptionInfo.GetFormattedExceptionMessage(e) + e.Message);

@@ -1,6 +1,6 @@
 namespace Siemens.SQLStarter.CustomAttributes 
 {
-    using System;
+    using global::System;
 
     public class DisplayName : Attribute
     {

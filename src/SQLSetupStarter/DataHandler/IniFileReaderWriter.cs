@@ -1,11 +1,11 @@
 namespace Siemens.SQLStarter.DataHandler
 {
-    using System;
-    using System.Collections;
-    using System.Collections.Generic;
-    using System.IO;
-    using System.Reflection;
-    using System.Text;
+    using global::System;
+    using global::System.Collections;
+    using global::System.Collections.Generic;
+    using global::System.IO;
+    using global::System.Reflection;
+    using global::System.Text;
     using Dependency.Logger;
     using Diagnostics;
 
@@ -249,7 +249,7 @@ namespace Siemens.SQLStarter.DataHandler
                                     ExceptionHandler.ExceptionInfo.GetFormattedExceptionMessage(e));
                 return -1;
             }
-            catch(System.Security.SecurityException e)
+            catch (global::System.Security.SecurityException e)
             {
                 m_Logger.LogMessage(Log.LogTypes.MSG_INFORMATION, MethodBase.GetCurrentMethod().Name,
                                     "Writing Parameter to file " + newFilePath + " failed - exception" + e +

@@ -1,11 +1,11 @@
 namespace Siemens.SQLStarter.DataHandler
 {
-    using System;
-    using System.Collections.Generic;
-    using System.ComponentModel;
-    using System.Globalization;
-    using System.Linq;
-    using System.Reflection;
+    using global::System;
+    using global::System.Collections.Generic;
+    using global::System.ComponentModel;
+    using global::System.Globalization;
+    using global::System.Linq;
+    using global::System.Reflection;
     using Dependency.FileSystem;
     using Dependency.Logger;
     using Diagnostics;
@@ -73,7 +73,7 @@ namespace Siemens.SQLStarter.DataHandler
 
                 return sectionDictionary == null ? null : LoadSectionPameterToObject(dataType, sectionDictionary);
             }
-            catch (System.Runtime.InteropServices.InvalidComObjectException invalidComObjectException)
+            catch (global::System.Runtime.InteropServices.InvalidComObjectException invalidComObjectException)
             {
                 m_Logger.LogMessage(Log.LogTypes.MSG_INFORMATION, MethodBase.GetCurrentMethod().Name,
                                     "Failed to read Section Parameters - " + Exception.GetFormattedExceptionMessage(invalidComObjectException));
@@ -85,7 +85,7 @@ namespace Siemens.SQLStarter.DataHandler
                                     "Failed to read Section Parameters - " + Exception.GetFormattedExceptionMessage(typeLoadException));
                 return null;
             }
-            catch (System.Runtime.InteropServices.COMException comException)
+            catch (global::System.Runtime.InteropServices.COMException comException)
             {
                 m_Logger.LogMessage(Log.LogTypes.MSG_INFORMATION, MethodBase.GetCurrentMethod().Name,
                                     "Failed to read Section Parameters - " + Exception.GetFormattedExceptionMessage(comException));
@@ -183,13 +183,13 @@ namespace Siemens.SQLStarter.DataHandler
                                  "Reading Section Parameters Failed -" + Exception.GetFormattedExceptionMessage(memberAccessException));
                 return null;
             }
-            catch (System.Runtime.InteropServices.InvalidComObjectException invalidComObjectException)
+            catch (global::System.Runtime.InteropServices.InvalidComObjectException invalidComObjectException)
             {
                 m_Logger.LogMessage(Log.LogTypes.MSG_INFORMATION, MethodBase.GetCurrentMethod().Name,
                                  "Reading Section Parameters Failed -" + Exception.GetFormattedExceptionMessage(invalidComObjectException));
                 return null;
             }
-            catch (System.Runtime.InteropServices.COMException comException)
+            catch (global::System.Runtime.InteropServices.COMException comException)
             {
                 m_Logger.LogMessage(Log.LogTypes.MSG_INFORMATION, MethodBase.GetCurrentMethod().Name,
                                  "Reading Section Parameters Failed -" + Exception.GetFormattedExceptionMessage(comException));

@@ -1,4 +1,3 @@
-using Siemens.SQLStarter.Consts;
 using Siemens.SQLStarter.Data;
 
 namespace Siemens.SQLStarter.Media

@@ -52,6 +52,11 @@ namespace Siemens.SQLStarter.Media
         /// <summary>
         /// Quit the Setup
         /// </summary>
-        Quit
+        Quit,
+
+        /// <summary>
+        /// Configuration run (TYPE=configuration)
+        /// </summary>
+        Configure = 1002
     }
 }

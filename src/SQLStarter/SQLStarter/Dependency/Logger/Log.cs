@@ -104,7 +104,7 @@ namespace Siemens.SQLStarter.Dependency.Logger
                 ret = ReturnCode.Fatal;
                 throw;
             }
-            catch (System.Security.SecurityException securityException)
+            catch (global::System.Security.SecurityException securityException)
             {
                 ret = ReturnCode.Fatal;
                 throw new LogFileException("Log File Creation Failed", securityException);
@@ -444,7 +444,7 @@ namespace Siemens.SQLStarter.Dependency.Logger
             {
                 throw new LogFileException("Fetching starter.ini file failed ", notSupported);
             }
-            catch (System.ComponentModel.Win32Exception winError)
+            catch (global::System.ComponentModel.Win32Exception winError)
             {
                 throw new LogFileException("Fetching starter.ini file failed ", winError);
             }
@@ -494,7 +494,7 @@ namespace Siemens.SQLStarter.Dependency.Logger
             {
                 throw new LogFileException("Framing aboslute Path failed ", notSupported);
             }
-            catch (System.ComponentModel.Win32Exception winError)
+            catch (global::System.ComponentModel.Win32Exception winError)
             {
                 throw new LogFileException("Framing aboslute Path failed ", winError);
             }

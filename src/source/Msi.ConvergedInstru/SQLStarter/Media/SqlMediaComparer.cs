@@ -1,10 +1,10 @@
 namespace Siemens.SQLStarter.Media
 {
-    using System;
-    using System.Collections.Generic;
-    using System.Collections.ObjectModel;
-    using System.Linq;
-    using System.Reflection;
+    using global::System;
+    using global::System.Collections.Generic;
+    using global::System.Collections.ObjectModel;
+    using global::System.Linq;
+    using global::System.Reflection;
     using Siemens.SQLStarter.Data;
     using Siemens.SQLStarter.Dependency.EnvironmentVariable;
     using Siemens.SQLStarter.Dependency.Logger;

@@ -10,8 +10,8 @@ namespace Siemens.SQLStarter.DataHandler
         /// </summary>
         /// <param name="className">Name for the root node to be created</param>
         /// <param name="configfilePath">complete path for the configuration file</param>
-        /// <param name="index">The index.</param>
+        /// <param name="repeatSectionParam">The index.</param>
         /// <returns>T is an object</returns>
-        T Deserialize<T>(string className, string configfilePath, int index);
+        T Deserialize<T>(string className, string configfilePath, int repeatSectionParam);
     }
 }

@@ -40,4 +40,82 @@ namespace Siemens.SQLStarter.ExceptionHandler
             this.m_OperationResult = operationResult;
         }
     }
+
+    /// <summary>
+    /// Base class of the exceptions thrown by SQL Starter
+    /// </summary>
+    public class ExceptionBase : Exception
+    {
+        /// <summary>
+        /// Constructor taking the message of the exception
+        /// </summary>
+        public ExceptionBase(string message)
+            : base(message)
+        {
+        }
+
+        /// <summary>
+        /// Constructor taking the message and the exception that caused it
+        /// </summary>
+        public ExceptionBase(string message, Exception innerException)
+            : base(message, innerException)
+        {
+        }
+    }
+
+    /// <summary>
+    /// Thrown when the log file can not be created or written
+    /// </summary>
+    public class LogFileException : ExceptionBase
+    {
+        /// <summary>
+        /// Constructor taking the message and the exception that caused it
+        /// </summary>
+        public LogFileException(string message, Exception innerException)
+            : base(message, innerException)
+        {
+        }
+    }
+
+    /// <summary>
+    /// Thrown when arguments do not have the expected size
+    /// </summary>
+    public class ArgumentSizeException : ExceptionBase
+    {
+        /// <summary>
+        /// Constructor taking the message and the exception that caused it
+        /// </summary>
+        public ArgumentSizeException(string message, Exception innerException)
+            : base(message, innerException)
+        {
+        }
+    }
+
+    /// <summary>
+    /// Thrown when the operating system information can not be read
+    /// </summary>
+    public class OsException : ExceptionBase
+    {
+        /// <summary>
+        /// Constructor taking the message of the exception
+        /// </summary>
+        public OsException(string message)
+            : base(message)
+        {
+        }
+    }
+
+    /// <summary>
+    /// Thrown when a registry operation fails
+    /// </summary>
+    public class RegistryOperationException : ExceptionBase
+    {
+        /// <summary>
+        /// Constructor taking the message of the exception
+        /// </summary>
+        public RegistryOperationException(string message)
+            : base(message)
+        {
+        }
+    }
 }
