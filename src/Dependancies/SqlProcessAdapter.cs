@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics;
+using System.IO;
 using System.Reflection;
 using Siemens.SQLStarter.Dependency.Logger;
 using static Siemens.SQLStarter.Dependency.Logger.Log;
@@ -38,7 +39,7 @@ namespace Siemens.SQLStarter.Dependency.ProcessInfo
                                         "CommandLine :   " + fileName);
 
                       var process = new Process();
-                      var startInfo = new ProcessStartInfo(fileName)
+                      var startInfo = new ProcessStartInfo(fileName.Trim('"'))
                       {
                           Arguments = commandLineParams,
                           WindowStyle = ProcessWindowStyle.Hidden,
@@ -87,9 +88,9 @@ namespace Siemens.SQLStarter.Dependency.ProcessInfo
             {
                 try
                   {
-                      var executablePath = Process.GetCurrentProcess();
-                      var lastIndex = executablePath.MainModule.FileName.LastIndexOf('\\');
-                      var folderName = executablePath.MainModule.FileName.Substring(0, lastIndex);
+                      var executablePath = Assembly.GetEntryAssembly().Location;
+                      var lastIndex = executablePath.LastIndexOf(Path.DirectorySeparatorChar);
+                      var folderName = executablePath.Substring(0, lastIndex);
                       return folderName;
                   }
                 catch(ArgumentOutOfRangeException aore)

@@ -189,10 +189,10 @@ namespace Siemens.SQLStarter.System
                 }
             }
             
-            string version1 = m_RegistryAdapter.CheckRegistryValue("HKEY_LOCAL_MACHINE", regCheckIfInstance, "version");
+            string version1 = m_RegistryAdapter.CheckRegistryValue("HKEY_LOCAL_MACHINE", regCheckIfInstance, "Version");
             // EditionType is missing in SQL Server 2008 R2 installation.
             string editionType = m_RegistryAdapter.CheckRegistryValue("HKEY_LOCAL_MACHINE", regCheckIfInstance, "EditionType");
-            string patchLevel = m_RegistryAdapter.CheckRegistryValue("HKEY_LOCAL_MACHINE", regCheckIfInstance, "patchLevel");
+            string patchLevel = m_RegistryAdapter.CheckRegistryValue("HKEY_LOCAL_MACHINE", regCheckIfInstance, "PatchLevel");
             string sqlBinRoot = m_RegistryAdapter.CheckRegistryValue("HKEY_LOCAL_MACHINE", regCheckIfInstance, "SQLBinRoot");
             string sqlProgramDir = m_RegistryAdapter.CheckRegistryValue("HKEY_LOCAL_MACHINE", regCheckIfInstance, "SQLProgramDir");
 

@@ -8,6 +8,7 @@ using System.Linq;
 using Siemens.SQLStarter.Dependency.FileSystem;
 using System.Text;
 using System.Diagnostics;
+using System.Reflection;
 
 namespace Siemens.SQLStarter.Dependency.Logger
 {
@@ -277,7 +278,7 @@ namespace Siemens.SQLStarter.Dependency.Logger
 
                 if (!fileInfoObj.Exists)
                 {
-                    int idx = fullFilePath.LastIndexOf('\\');
+                    int idx = fullFilePath.LastIndexOf(Path.DirectorySeparatorChar);
                     string filePath = fullFilePath.Substring(0, idx); //Get the folder path
                     m_FileAdapter.CreateFolder(filePath);
 
@@ -427,9 +428,9 @@ namespace Siemens.SQLStarter.Dependency.Logger
                     return derivedPath;
                 }
                 //default INI file beside the executable
-                Process currentProcess = Process.GetCurrentProcess();
-                int idx = currentProcess.MainModule.FileName.LastIndexOf('\\');
-                derivedPath = currentProcess.MainModule.FileName.Substring(0, idx) + @"\SQLStarter.ini";
+                string entryAssemblyPath = Assembly.GetEntryAssembly().Location;
+                int idx = entryAssemblyPath.LastIndexOf(Path.DirectorySeparatorChar);
+                derivedPath = entryAssemblyPath.Substring(0, idx) + @"\SQLStarter.ini";
                 return derivedPath;
             }
             catch (ArgumentOutOfRangeException outOfRangeEx)
@@ -477,8 +478,8 @@ namespace Siemens.SQLStarter.Dependency.Logger
                     }
                     break;
                 }
-                int idx = Process.GetCurrentProcess().MainModule.FileName.LastIndexOf('\\');
-                string file_path = Process.GetCurrentProcess().MainModule.FileName.Substring(0, idx);
+                int idx = Assembly.GetEntryAssembly().Location.LastIndexOf(Path.DirectorySeparatorChar);
+                string file_path = Assembly.GetEntryAssembly().Location.Substring(0, idx);
                 while (returningTimeCounter != 0 && file_path.Length > 3)
                 {
                     file_path = Directory.GetParent(file_path).FullName;

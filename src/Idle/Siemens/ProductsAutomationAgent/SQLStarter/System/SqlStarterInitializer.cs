@@ -811,9 +811,9 @@ namespace Siemens.SQLStarter.System
 
                 if (string.IsNullOrEmpty(this.m_SqLStarterIni) || !this.m_FileIoAdapter.IsFileExist(this.m_SqLStarterIni))
                 {
-                    int index = (Process.GetCurrentProcess()).MainModule.FileName.LastIndexOf('\\');
+                    int index = Assembly.GetEntryAssembly().Location.LastIndexOf(global::System.IO.Path.DirectorySeparatorChar);
 
-                    this.m_SqLStarterIni = (Process.GetCurrentProcess()).MainModule.FileName.Substring(0, index)
+                    this.m_SqLStarterIni = Assembly.GetEntryAssembly().Location.Substring(0, index)
                                             + SqlStarterIniFile;
                 }
                 else

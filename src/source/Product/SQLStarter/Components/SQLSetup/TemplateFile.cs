@@ -71,7 +71,7 @@ namespace Siemens.SQLStarter.System
         {
             string targetConfigFilePath = string.Empty;
             string sourceConfigFilePath = string.Empty;
-            string winDirSqlStarterTemplatePath = targetDir + "\\setup\\SQLServerData";
+            string winDirSqlStarterTemplatePath = targetDir + "\\Setup\\SQLServerData";
             if (!this.m_FileIoAdapter.IsDirectoryExists(winDirSqlStarterTemplatePath))
             {
                 this.m_Logger.LogMessage(Dependency.Logger.Log.LogTypes.MSG_INFORMATION, MethodBase.GetCurrentMethod().Name, "Creating folder in " + winDirSqlStarterTemplatePath);
