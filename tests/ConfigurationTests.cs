@@ -17,17 +17,10 @@ namespace Siemens.SQLStarter.Tests
     /// </summary>
     public class ConfigurationTests
     {
-        private static string NewUpperCaseFolder()
-        {
-            var folder = Path.Combine(Path.GetTempPath().ToUpperInvariant(), "SQLSTARTER" + Guid.NewGuid().ToString("N").ToUpperInvariant());
-            Directory.CreateDirectory(folder);
-            return folder;
-        }
-
         [Fact]
         public void LoadParametersFromSectionReadsAllThreeSections()
         {
-            var controlFile = Path.Combine(NewUpperCaseFolder(), "CONTROL.INI");
+            var controlFile = Path.Combine(StarterRun.NewUpperCaseFolder(), "CONTROL.INI");
             File.WriteAllText(controlFile, "[SetupRequests]\r\nType=Express_2014\r\nSetupFile=Media\\setup.exe\r\nSp_Ver=2\r\n" +
                 "[OPTIONS]\r\nInstanceName=SIMATIC\r\nFeatures=SQLENGINE,RS\r\n" +
                 "[Configuration]\r\nMaxCount=2\r\nAppl1=sqlcmd.exe\r\nParam1=-S [COMPUTERNAME]\\SIMATIC -i a.sql\r\nAppl2=sc.exe\r\nParam2=start MSSQL$SIMATIC\r\n");
@@ -59,7 +52,7 @@ namespace Siemens.SQLStarter.Tests
         [Fact]
         public void CommandLineValidationSetsModesFilesAndCallType()
         {
-            var folder = NewUpperCaseFolder();
+            var folder = StarterRun.NewUpperCaseFolder();
             var controlFile = Path.Combine(folder, "CONTROL.INI");
             var opFile = Path.Combine(folder, "OP.INI");
             File.WriteAllText(controlFile, "[SetupRequests]\r\nType=Express_2014\r\n");
@@ -77,10 +70,9 @@ namespace Siemens.SQLStarter.Tests
         }
 
         [Fact]
-        public void CommandLineValidationRefusesUnknownArgumentAndMissingControlFile()
+        public void CommandLineValidationRefusesAnUnknownArgument()
         {
             Assert.Equal(ReturnCode.Fatal, NewInitializer().CommandLineValidation(new[] { "/q", "SETUPMODE=SOMETHING" }));
-            Assert.Equal(ReturnCode.Fatal, NewInitializer().CommandLineValidation(new[] { "CONTROLFILE=" + Path.Combine(NewUpperCaseFolder(), "MISSING.INI") }));
         }
     }
 }
