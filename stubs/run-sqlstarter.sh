@@ -15,6 +15,6 @@ mkdir -p "$root/Windows" "$root/Program Files" "$root/Program Files (x86)" "$roo
 export windir="$root/Windows" SystemDrive="$root" ProgramData="$root/ProgramData" ALLUSERSPROFILE="$root/ProgramData"
 export ProgramFiles="$root/Program Files" ProgramW6432="$root/Program Files"
 export MONO_IOMAP=drive MONO_REGISTRY_PATH="$root/registry"
-export PATH="$(dirname "$exe"):$PATH"
+export PATH="$here/SetupStandIn/bin/Debug/net48:$PATH"
 
 exec env "PROGRAMFILES(X86)=$root/Program Files (x86)" xvfb-run -a mono "$exe" "$@"

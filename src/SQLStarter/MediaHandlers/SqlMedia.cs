@@ -142,6 +142,12 @@ namespace Siemens.SQLStarter.Media
                         installationExitCode != -1 ? "Service pack update Exit code  : " + installationExitCode : "Installation failed because of invalid/NULL Setup File Path or Command Line parameters");
                     break;
 
+                case ActionType.HotFixInstall:
+                    installationExitCode = m_ProcessAdapter.ExecuteCommandLine("\"" + starterConfig.MediaInfo.HotFixSetupFilePath + "\"", m_DataSet.GetServicePackUpdateCommand(starterConfig.Options.SqlServerInstanceName, initializer.InstallationMode));
+                    m_Logger.LogMessage(Log.LogTypes.MSG_INFORMATION, MethodBase.GetCurrentMethod().Name,
+                        installationExitCode != -1 ? "Hot fix install Exit code  : " + installationExitCode : "Installation failed because of invalid/NULL Setup File Path or Command Line parameters");
+                    break;
+
                 case ActionType.Uninstall:
                     string setupFileName = GetSetupExePathForUninstallation(action.Version);
                     if (setupFileName == null)
