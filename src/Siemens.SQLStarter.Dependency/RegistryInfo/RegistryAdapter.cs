@@ -133,20 +133,21 @@ namespace Siemens.SQLStarter.Dependency.RegistryInfo
                 return string.Empty;
             }
 
-            RegistryKey registryView = OpenRegisterySubKey(regSection, subKey);
-
-            //As, registery validation if Code 2 fails we should check for registy validation failure instead for Code 3.
-            //As we know SQLADAPTER class contians the code validation. 
-            //but our design doest not have liberty to check, so we are handle the NullReferenceException issue..
-            //Here, we are returning the empty sting by default.
-            if (registryView == null || GetRegistryValue(registryView, regKey) == null)
+            using (RegistryKey registryView = OpenRegisterySubKey(regSection, subKey))
             {
-                return string.Empty;
-            }
+                //As, registery validation if Code 2 fails we should check for registy validation failure instead for Code 3.
+                //As we know SQLADAPTER class contians the code validation. 
+                //but our design doest not have liberty to check, so we are handle the NullReferenceException issue..
+                //Here, we are returning the empty sting by default.
+                if (registryView == null || GetRegistryValue(registryView, regKey) == null)
+                {
+                    return string.Empty;
+                }
 
-            return (!string.IsNullOrEmpty(GetRegistryValue(registryView, regKey)))
-                       ? GetRegistryValue(registryView, regKey)
-                       : string.Empty;
+                return (!string.IsNullOrEmpty(GetRegistryValue(registryView, regKey)))
+                           ? GetRegistryValue(registryView, regKey)
+                           : string.Empty;
+            }
         }
 
         /// <summary>
@@ -240,8 +241,10 @@ namespace Siemens.SQLStarter.Dependency.RegistryInfo
                 if (!string.IsNullOrEmpty(regKey))
                 {
                     RegistryKey localMachieneKey = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, registryView);
-                    RegistryKey rootKey = localMachieneKey.OpenSubKey(regKey + @"Instance Names\SQL");
-                    return rootKey == null ? null : GetInternalInstanceName(rootKey);
+                    using (RegistryKey rootKey = localMachieneKey.OpenSubKey(regKey + @"Instance Names\SQL"))
+                    {
+                        return rootKey == null ? null : GetInternalInstanceName(rootKey);
+                    }
                 }
             }
             catch (SecurityException se)
@@ -355,6 +358,7 @@ namespace Siemens.SQLStarter.Dependency.RegistryInfo
                 {
                     return false;
                 }
+                regKeyLmKey.Close();
             }
             catch (UnauthorizedAccessException uae)
             {
