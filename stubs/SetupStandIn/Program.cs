@@ -94,6 +94,7 @@ namespace SetupStandIn
 
             if (options.ContainsKey("X"))
                 return Extract(Value(options, "X"));
+            File.Delete(SummaryFile(major));
             if (exitCode != 0 && exitCode != 194)
                 return Fail(major, exitCode, Value(media, "EXITMESSAGE"));
 
@@ -157,14 +158,19 @@ namespace SetupStandIn
             return 0;
         }
 
-        /// <summary>Writes Summary.txt as SQL Server's setup does when a message is known, and returns the exit code.</summary>
+        /// <summary>The Summary.txt of this version's setup, which each run replaces.</summary>
+        private static string SummaryFile(int major)
+        {
+            return Path.Combine(ProgramFiles(false), "Microsoft SQL Server", Versions[major][0], "Setup Bootstrap", "Log", "Summary.txt");
+        }
+
+        /// <summary>Writes Summary.txt as SQL Server's setup does when a message is known (a setup that ends without one leaves none), and returns the exit code.</summary>
         private static int Fail(int major, int exitCode, string message)
         {
             if (!string.IsNullOrEmpty(message))
             {
-                var log = Path.Combine(ProgramFiles(false), "Microsoft SQL Server", Versions[major][0], "Setup Bootstrap", "Log");
-                Directory.CreateDirectory(log);
-                File.WriteAllLines(Path.Combine(log, "Summary.txt"), new[]
+                Directory.CreateDirectory(Path.GetDirectoryName(SummaryFile(major)));
+                File.WriteAllLines(SummaryFile(major), new[]
                 {
                     "Overall summary:",
                     "  Final result:                  Failed: see details below",
