@@ -50,9 +50,9 @@ namespace Siemens.SQLStarter.Tests
         [Fact]
         public void MissingSetupFileEndsTheRunWithItsMessage()
         {
-            var run = new StarterRun("[SetupRequests]\r\nType=Express_2014\r\nSetupFile=/nowhere/setup.exe\r\nLogFile=[WindowsFolder]Starter.log\r\n[OPTIONS]\r\nInstanceName=SIMATIC\r\n");
+            var run = new StarterRun();
 
-            Assert.Equal(255, run.Start("SETUPMODE=INSTALL"));
+            Assert.Equal(255, run.Start(StarterRun.ControlFile("Express_2014", "/nowhere/setup.exe")));
             Assert.Contains("SETUPSUCCEEDED=0", run.OpFile);
             Assert.Contains("ERRORMESSAGE=Setup EXE not found", run.OpFile);
             Assert.Contains("Boot-UP Drive Free Space", run.Log);

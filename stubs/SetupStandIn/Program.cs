@@ -127,7 +127,7 @@ namespace SetupStandIn
                 case "UPGRADE":
                     if (installed == null)
                         return Fail(major, 1, "The instance " + instance + " is not installed.");
-                    Record(instance, major, version, Value(installed, "Edition").Split(' ')[0], Value(media, "SP"), wow, "", installed);
+                    Record(instance, major, version, edition, Value(media, "SP"), wow, "", installed);
                     break;
                 case "EDITIONUPGRADE":
                 case "REPAIR":
