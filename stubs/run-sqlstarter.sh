@@ -18,4 +18,4 @@ export ProgramFiles="$root/Program Files" ProgramW6432="$root/Program Files"
 export MONO_IOMAP=drive MONO_REGISTRY_PATH="$root/registry"
 export PATH="$here/SetupStandIn/bin/Debug/net48:$PATH"
 
-exec env "PROGRAMFILES(X86)=$root/Program Files (x86)" xvfb-run -a mono "$exe" "$@"
+exec xvfb-run -a env "PROGRAMFILES(X86)=$root/Program Files (x86)" mono "$exe" "$@"

@@ -150,8 +150,8 @@ namespace Siemens.SQLStarter.Tests
             Assert.Equal(255, run.Start(StarterRun.ControlFile("Express_2014", run.Media("CODE87", "12.0.2000.8", "Express", "0", "ExitCode=87\r\n"))));
             Assert.Contains("ERRORMESSAGE=One of the parameters was invalid.", run.OpFile);
 
-            Assert.Equal(255, run.Start(StarterRun.ControlFile("Express_2014", run.Media("SUMMARY", "12.0.2000.8", "Express", "0", "ExitCode=-2068578302\r\nExitMessage=The media is damaged.\r\n"))));
-            Assert.Contains("The media is damaged.", run.OpFile);
+            Assert.Equal(255, run.Start(StarterRun.ControlFile("Express_2014", run.Media("SUMMARY", "12.0.2000.8", "Express", "0", "ExitCode=-2068578302\r\nExitMessage=The media is damaged.\r\n"), x86: "True")));
+            Assert.Contains("ERRORMESSAGE=Exit message:The media is damaged.", run.OpFile);
         }
 
         [Fact]

@@ -56,11 +56,11 @@ namespace Siemens.SQLStarter.Tests
             return folder;
         }
 
-        /// <summary>A control file asking for instance SIMATIC of the given type, with more [SetupRequests] lines.</summary>
-        public static string ControlFile(string type, string setupFile, string requests = "", string features = "SQLENGINE")
+        /// <summary>A control file asking for instance SIMATIC of the given type (32-bit when x86 is True), with more [SetupRequests] lines.</summary>
+        public static string ControlFile(string type, string setupFile, string requests = "", string features = "SQLENGINE", string x86 = "False")
         {
             return "[SetupRequests]\r\nType=" + type + "\r\nSetupFile=" + setupFile + "\r\nLogFile=[WindowsFolder]Starter.log\r\n" + requests +
-                "[OPTIONS]\r\nAction=Install\r\nInstanceName=SIMATIC\r\nInstanceId=SIMATIC\r\nFeatures=" + features + "\r\nX86=\"False\"\r\nIAcceptSqlServerLicenseTerms=True\r\n";
+                "[OPTIONS]\r\nAction=Install\r\nInstanceName=SIMATIC\r\nInstanceId=SIMATIC\r\nFeatures=" + features + "\r\nX86=\"" + x86 + "\"\r\nIAcceptSqlServerLicenseTerms=True\r\n";
         }
 
         /// <summary>A copy of the setup stand-in in a folder of its own, with its media.ini; returns the setup.exe path.</summary>

@@ -94,9 +94,6 @@ namespace SetupStandIn
 
             if (options.ContainsKey("X"))
                 return Extract(Value(options, "X"));
-            File.Delete(SummaryFile(major));
-            if (exitCode != 0 && exitCode != 194)
-                return Fail(major, exitCode, Value(media, "EXITMESSAGE"));
 
             var instance = Value(options, "INSTANCENAME");
             var features = Value(options, "FEATURES") ?? "";
@@ -118,6 +115,9 @@ namespace SetupStandIn
             }
 
             var wow = x86.Equals("true", StringComparison.OrdinalIgnoreCase);
+            File.Delete(SummaryFile(major, wow));
+            if (exitCode != 0 && exitCode != 194)
+                return Fail(major, wow, exitCode, Value(media, "EXITMESSAGE"));
             var installed = FindInstance(instance, ref wow);
             switch ((action ?? "Patch").ToUpperInvariant())
             {
@@ -126,14 +126,14 @@ namespace SetupStandIn
                     break;
                 case "UPGRADE":
                     if (installed == null)
-                        return Fail(major, 1, "The instance " + instance + " is not installed.");
+                        return Fail(major, wow, 1, "The instance " + instance + " is not installed.");
                     Record(instance, major, version, edition, Value(media, "SP"), wow, "", installed);
                     break;
                 case "EDITIONUPGRADE":
                 case "REPAIR":
                 case "PATCH":
                     if (installed == null || !Value(installed, "InternalName").StartsWith(Versions[major][2]))
-                        return Fail(major, 1, "The instance " + instance + " of SQL Server " + Versions[major][1] + " is not installed.");
+                        return Fail(major, wow, 1, "The instance " + instance + " of SQL Server " + Versions[major][1] + " is not installed.");
                     var keepEdition = action == null || action.Equals("Repair", StringComparison.OrdinalIgnoreCase);
                     var patch = action == null;
                     Record(instance, major, patch ? version : Value(installed, "PatchLevel"), keepEdition ? Value(installed, "Edition").Split(' ')[0] : edition,
@@ -141,11 +141,11 @@ namespace SetupStandIn
                     break;
                 case "UNINSTALL":
                     if (installed == null)
-                        return Fail(major, 1, "The instance " + instance + " is not installed.");
+                        return Fail(major, wow, 1, "The instance " + instance + " is not installed.");
                     Remove(instance, wow, installed);
                     break;
                 default:
-                    return Fail(major, 1639, "Invalid command line argument: /ACTION=" + action);
+                    return Fail(major, wow, 1639, "Invalid command line argument: /ACTION=" + action);
             }
             return exitCode;
         }
@@ -159,18 +159,18 @@ namespace SetupStandIn
         }
 
         /// <summary>The Summary.txt of this version's setup, which each run replaces.</summary>
-        private static string SummaryFile(int major)
+        private static string SummaryFile(int major, bool wow)
         {
-            return Path.Combine(ProgramFiles(false), "Microsoft SQL Server", Versions[major][0], "Setup Bootstrap", "Log", "Summary.txt");
+            return Path.Combine(ProgramFiles(wow), "Microsoft SQL Server", Versions[major][0], "Setup Bootstrap", "Log", "Summary.txt");
         }
 
         /// <summary>Writes Summary.txt as SQL Server's setup does when a message is known (a setup that ends without one leaves none), and returns the exit code.</summary>
-        private static int Fail(int major, int exitCode, string message)
+        private static int Fail(int major, bool wow, int exitCode, string message)
         {
             if (!string.IsNullOrEmpty(message))
             {
-                Directory.CreateDirectory(Path.GetDirectoryName(SummaryFile(major)));
-                File.WriteAllLines(SummaryFile(major), new[]
+                Directory.CreateDirectory(Path.GetDirectoryName(SummaryFile(major, wow)));
+                File.WriteAllLines(SummaryFile(major, wow), new[]
                 {
                     "Overall summary:",
                     "  Final result:                  Failed: see details below",

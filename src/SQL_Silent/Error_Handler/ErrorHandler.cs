@@ -65,7 +65,7 @@ namespace Siemens.SQLStarter.ErrorHandler
             else if (m_EnvironmentVariable.CheckIs64BitOs() && starterConfig.Options.X86 != null &&
                 starterConfig.Options.X86.Equals("\"TRUE\"", StringComparison.InvariantCultureIgnoreCase))
             {
-                m_ProgramFilesPath = m_EnvironmentVariable.GetEnvironmentVariableValue("ProgramFiles(x86)");
+                m_ProgramFilesPath = m_EnvironmentVariable.GetEnvironmentVariableValue("PROGRAMFILES(X86)");
             }
             else
             {
