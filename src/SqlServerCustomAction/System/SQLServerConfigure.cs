@@ -94,7 +94,7 @@ namespace Siemens.SQLStarter.System
         public OperationResult SQLServerConfiguration(StarterConfig starterConfig, SqlStarterInitializer initializer)
         {
             int commandReturn = -1;
-            if (starterConfig.RunApplication == null)
+            if (starterConfig.RunApplication == null || starterConfig.RunApplication.Length == 0)
             {
                 var operationRes = new OperationResult { ReturnCodeStatus = ReturnCode.Fatal, ExitCode = -1, ExitMessage = "Configration section is not found starter.ini", IsRebootRequired = (int)GlobalData.RebootStatus.RebootNotRequired, SetupSucceded = (int)GlobalData.InstallationResult.SetupFailed };
                 return operationRes;
@@ -252,7 +252,7 @@ namespace Siemens.SQLStarter.System
                 m_Logger.LogMessage(Siemens.SQLStarter.Dependency.Logger.Log.LogTypes.MSG_INFORMATION, MethodInfo.GetCurrentMethod().Name, "Instance Name : " + instanceName);
                 string instaceVersion = null;
                 m_InstanceVersionDictionary = m_SystemInventory.GetVersions();
-                foreach (var instanceVersion in m_InstanceVersionDictionary.Where(instanceVersion => instanceVersion.Key.Equals(starterConfig.Options.SqlServerInstanceName, StringComparison.InvariantCultureIgnoreCase)))
+                foreach (var instanceVersion in m_InstanceVersionDictionary.Where(instanceVersion => instanceVersion.Key.Equals(instanceName, StringComparison.InvariantCultureIgnoreCase)))
                 {
                     m_Logger.LogMessage(Siemens.SQLStarter.Dependency.Logger.Log.LogTypes.MSG_INFORMATION, MethodInfo.GetCurrentMethod().Name, "Instance Name : " + instanceVersion.Key + " Installed version : " + instanceVersion.Value);
                     instaceVersion = instanceVersion.Value;
