@@ -17,7 +17,6 @@ namespace Siemens.SQLStarter.Tests
     /// <summary>
     /// The configuration run (TYPE=configuration): SQLServerConfigure running sqlcmd, sc and other programs.
     /// </summary>
-    [Collection("Registry")]
     public class ConfigurationRunTests
     {
         private const string SessionManager = @"System\CurrentControlSet\Control\Session Manager";

@@ -14,7 +14,6 @@ namespace Siemens.SQLStarter.Tests
     /// <summary>
     /// SqlMediaComparer.CompareMedia: the actions for the wanted media against the installed instance, and the refusals.
     /// </summary>
-    [Collection("Registry")]
     public class MediaComparerTests
     {
         /// <summary>Media for "Edition_Year_SP" (x86 when it ends with _x86), as MediaFactory makes it.</summary>

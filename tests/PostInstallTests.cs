@@ -18,7 +18,6 @@ namespace Siemens.SQLStarter.Tests
     /// <summary>
     /// SqlMedia.PostInstall: what a setup's exit code means, with the classes joined as SqlDriver joins them.
     /// </summary>
-    [Collection("Registry")]
     public class PostInstallTests
     {
         private const string SiemensSetup = @"SOFTWARE\Siemens\SQLServerData\Setup";

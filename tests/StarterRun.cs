@@ -3,6 +3,10 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Xml.Linq;
+using Xunit;
+
+// Each start runs its own xvfb-run -a, which races for a display number when two start at once.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace Siemens.SQLStarter.Tests
 {

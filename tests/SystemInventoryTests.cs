@@ -13,7 +13,6 @@ namespace Siemens.SQLStarter.Tests
     /// <summary>
     /// SystemInventory reading back the instances that SQL Server's setup records in the registry.
     /// </summary>
-    [Collection("Registry")]
     public class SystemInventoryTests
     {
         /// <summary>Records an instance as SQL Server's setup does, under a new name; returns the name.</summary>
