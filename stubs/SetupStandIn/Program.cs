@@ -152,9 +152,7 @@ namespace SetupStandIn
 
         private static int Extract(string folder)
         {
-            Directory.CreateDirectory(folder);
-            File.Copy(Self, Path.Combine(folder, "setup.exe"), true);
-            File.Copy(Path.Combine(Path.GetDirectoryName(Self), "media.ini"), Path.Combine(folder, "media.ini"), true);
+            CopySelf(folder, "setup.exe");
             return 0;
         }
 
@@ -237,7 +235,7 @@ namespace SetupStandIn
             Set(setup, "SQLBinRoot", binRoot);
             Set(setup, "SQLProgramDir", programFiles + Path.DirectorySeparatorChar);
             Set(root + internalName + @"\MSSQLServer\CurrentVersion", "CurrentVersion", version);
-            Set(Services + (instance.Equals("MSSQLSERVER", StringComparison.OrdinalIgnoreCase) ? instance : "MSSQL$" + instance), "DisplayName", "SQL Server (" + instance + ")");
+            Set(Services + ServiceName(instance), "DisplayName", "SQL Server (" + instance + ")");
 
             var bootstrap = Path.Combine(programFiles, names[0], "Setup Bootstrap") + Path.DirectorySeparatorChar;
             Set(root + names[0] + @"\Bootstrap", "BootstrapDir", bootstrap);
@@ -268,7 +266,13 @@ namespace SetupStandIn
                     Registry.LocalMachine.DeleteSubKeyTree(root + internalName, false);
                 }
             }
-            Registry.LocalMachine.DeleteSubKeyTree(Services + "MSSQL$" + instance, false);
+            Registry.LocalMachine.DeleteSubKeyTree(Services + ServiceName(instance), false);
+        }
+
+        /// <summary>The service of an instance: MSSQLSERVER for the default instance, MSSQL$name for a named one.</summary>
+        private static string ServiceName(string instance)
+        {
+            return instance.Equals("MSSQLSERVER", StringComparison.OrdinalIgnoreCase) ? instance : "MSSQL$" + instance;
         }
 
         private static void Set(string key, string name, string value)
