@@ -30,13 +30,16 @@ namespace Siemens.SQLStarter.Tests
             File.WriteAllText(Path.Combine(run.WindowsTree, "Windows", "script.sql"), "SELECT 1");
             var marker = Path.Combine(run.Folder, "configured");
 
-            Assert.Equal(0, run.Start(StarterRun.ControlFile("Express_2014", setup) + "[Configuration]\r\nMaxCount=2\r\nAppl1=sc.exe\r\nParam1=start [COMPUTERNAME]\\MSSQL$SIMATIC\r\n" +
-                "Appl2=/bin/touch\r\nParam2=" + marker + "\r\n", "TYPE=configuration"));
+            var configuration = "[Configuration]\r\nMaxCount = 10\r\nAppl1 = sc.exe\r\nParam1 = start [COMPUTERNAME]\\MSSQL$SIMATIC\r\n";
+            for (var i = 2; i <= 10; i++)
+                configuration += "Appl" + i + " = /bin/touch\r\nParam" + i + " = " + marker + i + "\r\n";
+            Assert.Equal(0, run.Start(StarterRun.ControlFile("Express_2014", setup) + configuration, "TYPE=configuration"));
             Assert.Contains("ERRORMESSAGE=Configuring database successful.", run.OpFile);
             Assert.Contains("sc.exe is success", run.Log);
-            Assert.True(File.Exists(marker));
+            Assert.True(File.Exists(marker + 2));
+            Assert.True(File.Exists(marker + 10));
 
-            Assert.Equal(0, run.Start(StarterRun.ControlFile("Express_2014", setup) + "[Configuration]\r\nMaxCount=1\r\nAppl1=sqlcmd.exe\r\nParam1=-S [COMPUTERNAME]\\SIMATIC -E -i [WindowsFolder]script.sql\r\n", "TYPE=configuration"));
+            Assert.Equal(0, run.Start(StarterRun.ControlFile("Express_2014", setup) + "[Configuration]\r\nMaxCount=1\r\nAppl1=sqlcmd.exe\r\nParam1=-S [COMPUTERNAME]\\SIMATIC -E -v DB=master -i [WindowsFolder]script.sql\r\n", "TYPE=configuration"));
             Assert.Contains("ERRORMESSAGE=Sqlcmd: Success.", run.OpFile);
 
             Assert.Equal(255, run.Start(StarterRun.ControlFile("Express_2014", setup), "TYPE=configuration"));

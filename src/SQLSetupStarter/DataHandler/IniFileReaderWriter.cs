@@ -82,10 +82,10 @@ namespace Siemens.SQLStarter.DataHandler
                         string value = null;
 
                         sectionPair.Section = section;
-                        sectionPair.ParamName = keyPair[0].ToUpperInvariant();
+                        sectionPair.ParamName = keyPair[0].Trim().ToUpperInvariant();
 
                         if (keyPair.Length > 1)
-                            value = keyPair[1];
+                            value = keyPair[1].Trim();
 
                         if (!inifilekeyPairs.Contains(sectionPair))
                             inifilekeyPairs.Add(sectionPair, value);

@@ -60,13 +60,14 @@ namespace Siemens.SQLStarter.DataHandler
                 if(DisplaySectionName.Equals(ConfigSectionName))
                 {
                     var configSectionDictionary = new Dictionary<string, string>(sectionDictionary);
+                    var index = repeatSectionParams.ToString(CultureInfo.InvariantCulture);
                     foreach (var p in configSectionDictionary)
                     {
-                        if(p.Key.Contains(repeatSectionParams.ToString(CultureInfo.InvariantCulture)))
+                        if(p.Key.Length > index.Length && p.Key.EndsWith(index) && !char.IsDigit(p.Key[p.Key.Length - index.Length - 1]))
                         {
                             var val = p.Value;
                             sectionDictionary.Remove(p.Key);
-                            sectionDictionary.Add(p.Key.Substring(0, p.Key.Length-1), val);
+                            sectionDictionary.Add(p.Key.Substring(0, p.Key.Length - index.Length), val);
                         }
                     }
                 }
@@ -213,7 +214,7 @@ namespace Siemens.SQLStarter.DataHandler
                     var key = line.Split('=')[0];
                     var trimmedKey = key.Trim(' ');
                     if (trimmedKey == null || sectionDictionary.ContainsKey(trimmedKey)) continue;
-                    sectionDictionary.Add(trimmedKey, line.Split('=')[1].Trim(' '));
+                    sectionDictionary.Add(trimmedKey, line.Split(new[] { '=' }, 2)[1].Trim(' '));
                 }
                 return sectionDictionary;
             }
