@@ -24,9 +24,13 @@ namespace Siemens.SQLStarter.Tests
         [Fact]
         public void CleanInstallRecordsTheInstanceInTheSiemensKeys()
         {
-            string setup;
-            var run = InstalledExpress2014(out setup);
+            var run = new StarterRun();
+            var otherInstanceData = Path.Combine(run.WindowsTree, "Program Files", "Microsoft SQL Server", "MSSQL12.SIMATIC2", "MSSQL", "DATA", "plant.mdf");
+            Directory.CreateDirectory(Path.GetDirectoryName(otherInstanceData));
+            File.WriteAllText(otherInstanceData, "");
+            Assert.Equal(0, run.Start(StarterRun.ControlFile("Express_2014", run.Media("EXPRESS2014", "12.0.2000.8", "Express"))));
 
+            Assert.True(File.Exists(otherInstanceData));
             Assert.Contains("SETUPSUCCEEDED=1", run.OpFile);
             Assert.Contains(Success, run.OpFile);
             Assert.Contains("Installation Exit Code :   0", run.Log);

@@ -544,7 +544,7 @@ namespace Siemens.SQLStarter.Media
                 return false;
             }
             m_Logger.LogMessage(Log.LogTypes.MSG_INFORMATION, MethodBase.GetCurrentMethod().Name, "Microsoft SQL Server subdirectoryEntries : " + subdirectoryEntries.Length);
-            foreach (var subdirectory in subdirectoryEntries.Where(subdirectory => subdirectory.Contains(instanceName) && subdirectory.Contains("MSSQL") && subdirectory.Contains("DATA")))
+            foreach (var subdirectory in subdirectoryEntries.Where(subdirectory => subdirectory.Contains("." + instanceName + Path.DirectorySeparatorChar) && subdirectory.Contains("MSSQL") && subdirectory.Contains("DATA")))
             {
                 m_IoAdapter.DeleteFolder(subdirectory);
                 m_IoAdapter.CreateFolder(subdirectory);
