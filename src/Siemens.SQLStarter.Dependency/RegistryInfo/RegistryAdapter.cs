@@ -25,27 +25,27 @@ namespace Siemens.SQLStarter.Dependency.RegistryInfo
         public const string HKEYCURRENTUSER = @"HKEY_CURRENT_USER";
 
         //Creating Registory Dictionary
-        private readonly Dictionary<string, RegistryKey> m_RegKeyValueDictionary = new Dictionary<string, RegistryKey>
+        private readonly Dictionary<string, RegistryHive> m_RegKeyValueDictionary = new Dictionary<string, RegistryHive>
                                                                                        {
                                                                                            {
                                                                                                HKEYLOCALMACHINE,
-                                                                                               Registry.LocalMachine
+                                                                                               RegistryHive.LocalMachine
                                                                                                },
                                                                                            {
                                                                                                HKEYCLASSESROOT,
-                                                                                               Registry.ClassesRoot
+                                                                                               RegistryHive.ClassesRoot
                                                                                                },
                                                                                            {
                                                                                                HKEYCURRENTCONFIG,
-                                                                                               Registry.CurrentConfig
+                                                                                               RegistryHive.CurrentConfig
                                                                                                },
                                                                                            {
                                                                                                HKEYUSERS,
-                                                                                               Registry.Users
+                                                                                               RegistryHive.Users
                                                                                                },
                                                                                            {
                                                                                                HKEYCURRENTUSER,
-                                                                                               Registry.CurrentUser
+                                                                                               RegistryHive.CurrentUser
                                                                                                }
                                                                                        };
 
@@ -170,12 +170,16 @@ namespace Siemens.SQLStarter.Dependency.RegistryInfo
                     && !string.IsNullOrEmpty(subKey)
                     && !string.IsNullOrEmpty(regKey) && (regValue != null))
                 {
-                    RegistryKey rootRegKey;
+                    RegistryHive rootRegHive;
+                    //The same 64bit/32bit registry view that CheckRegistryValue reads
+                    RegistryView registryView = m_EnvironmentAdapter.CheckIs64BitOs()
+                                                    ? RegistryView.Registry64
+                                                    : RegistryView.Registry32;
 
                     //Checking in Dictionary whether given rootreg exists.
-                    RegistryKey registryKey = m_RegKeyValueDictionary.TryGetValue(rootReg, out rootRegKey)
-                                                    ? rootRegKey.CreateSubKey(subKey)
-                                                    : Registry.LocalMachine.CreateSubKey(subKey);
+                    RegistryKey registryKey = RegistryKey.OpenBaseKey(m_RegKeyValueDictionary.TryGetValue(rootReg, out rootRegHive)
+                                                    ? rootRegHive
+                                                    : RegistryHive.LocalMachine, registryView).CreateSubKey(subKey);
 
                     if (registryKey != null)
                     {
