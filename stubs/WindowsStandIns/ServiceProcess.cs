@@ -10,6 +10,14 @@ namespace System.ServiceProcess
         Running = 4
     }
 
+    /// <summary>What WaitForStatus throws when the service has not reached the status in time.</summary>
+    public class TimeoutException : SystemException
+    {
+        public TimeoutException(string message) : base(message)
+        {
+        }
+    }
+
     public class ServiceController
     {
         private readonly string m_ServiceName;

@@ -198,6 +198,10 @@ namespace Siemens.SQLStarter.System
             {
                 m_Logger.LogMessage(Siemens.SQLStarter.Dependency.Logger.Log.LogTypes.MSG_INFORMATION, MethodInfo.GetCurrentMethod().Name, "Couldn't start service" + ex2.Message);
             }
+            catch (global::System.ServiceProcess.TimeoutException ex3)
+            {
+                m_Logger.LogMessage(Siemens.SQLStarter.Dependency.Logger.Log.LogTypes.MSG_INFORMATION, MethodInfo.GetCurrentMethod().Name, "Couldn't start service" + ex3.Message);
+            }
         }
 
         private OperationResult UpdateOperationResult(string errormesssage, int errorCodeSuccess, GlobalData.InstallationResult installationResult, GlobalData.RebootStatus rebootStatus, ReturnCode returnCodeStatus)

@@ -115,6 +115,7 @@ namespace Siemens.SQLStarter.System
             m_ErrorHandler = errorHandler;
             m_InstallableMedia = installableMedia;
             m_InstalledMedia = installedMedia;
+            m_SQLServerConfigure = new SQLServerConfigure(m_Logger, m_RegistryAdapter, m_FileAdapter, m_ProcessAdapter, m_AllSystemInventory);
         }
 
         public ReturnCode CheckDriveSize()
