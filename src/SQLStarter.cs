@@ -23,57 +23,57 @@ namespace Siemens.SQLStarter
             SqlDriver sqlDriver = new SqlDriver();
 
             //if initialization of logerri failed meaning the log file exists, exit the application
-            if (ReturnCode.Fail == sqlDriver.InitializeLogFilePath(args))
+            if (ReturnCode.Fatal == sqlDriver.InitializeLogFilePath(args))
             {
                 return -1;
             }
 
             //if the path to the log file is not set /LF then exit the application
-            if (ReturnCode.Fail == sqlDriver.ValidateCommandLine(args))
+            if (ReturnCode.Fatal == sqlDriver.ValidateCommandLine(args))
             {
                 return -1;
             }
 
             //if sqldriver log information fails then exit the application 
-            if (ReturnCode.Fail == sqlDriver.LogSysInfo())
+            if (ReturnCode.Fatal == sqlDriver.LogSysInfo())
             {
                 return -1;
             }
 
             //reads the configuration file
-            if (ReturnCode.Fail == sqlDriver.ReadConfigurationFile())
+            if (ReturnCode.Fatal == sqlDriver.ReadConfigurationFile())
             {
                 return -1;
             }
 
             //validates if the configuration file is proper
-            if (ReturnCode.Fail == sqlDriver.ValidateConfigParameters())
+            if (ReturnCode.Fatal == sqlDriver.ValidateConfigParameters())
             {
                 return -1;
             }
 
             //Initializing the folder location.
-            if (ReturnCode.Fail == sqlDriver.InitializeFolderPath())
+            if (ReturnCode.Fatal == sqlDriver.InitializeFolderPath())
             {
                 return -1;
             }
             //Initializing Setup File kapath.
-            if (ReturnCode.Fail == sqlDriver.InitializeSetupFilepaths())
+            if (ReturnCode.Fatal == sqlDriver.InitializeSetupFilepaths())
             {
                 return -1;
             }
             //Loads all the installed instances.
-            if (ReturnCode.Fail == sqlDriver.LoadAllInstalledInstances())
+            if (ReturnCode.Fatal == sqlDriver.LoadAllInstalledInstances())
             {
                 return -1;
             }
             //loading the inventory XML file contents
-            if (ReturnCode.Fail == sqlDriver.LoadInventory())
+            if (ReturnCode.Fatal == sqlDriver.LoadInventory())
             {
                 return -1;
             }
 
-            if (ReturnCode.Fail == sqlDriver.CheckDriveSize())
+            if (ReturnCode.Fatal == sqlDriver.CheckDriveSize())
             {
                 return -1;
             }
@@ -83,7 +83,7 @@ namespace Siemens.SQLStarter
 
             if (sqlConfigRequired)
             {
-                if (ReturnCode.Fail == sqlDriver.SQLConfiguration())
+                if (ReturnCode.Fatal == sqlDriver.SQLConfiguration())
                 {
                     return -1;
                 }
@@ -92,7 +92,7 @@ namespace Siemens.SQLStarter
             {
                 //if initialization of the template file fails the app exits with 
                 //specific return code stating incomplete standalone installer
-                if (ReturnCode.Fail == sqlDriver.InitializeTemplateFile())
+                if (ReturnCode.Fatal == sqlDriver.InitializeTemplateFile())
                 {
                     return -1;
                 }
@@ -104,7 +104,7 @@ namespace Siemens.SQLStarter
                 if (sqlRepairRequired)
                 {
                     //step1: setting a below action provided in the inventory file
-                    if (ReturnCode.Fail == sqlDriver.SetRepairAction())
+                    if (ReturnCode.Fatal == sqlDriver.SetRepairAction())
                     {
                         return -1;
                     }
@@ -112,14 +112,14 @@ namespace Siemens.SQLStarter
                 else
                 {
                     //step1: setting a below action provided in the inventory file
-                    if (ReturnCode.Fail == sqlDriver.GetInstallActions())
+                    if (ReturnCode.Fatal == sqlDriver.GetInstallActions())
                     {
                         return -1;
                     }
                 }
 
                 //step2: installing the sql media on the system
-                if (ReturnCode.Fail == sqlDriver.InstallMedia())
+                if (ReturnCode.Fatal == sqlDriver.InstallMedia())
                 {
                     return -1;
                 }

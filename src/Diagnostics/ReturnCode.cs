@@ -11,11 +11,6 @@ namespace Siemens.SQLStarter.Diagnostics
         Fatal = 0,
 
         /// <summary>
-        /// Operation failed, same as Fatal
-        /// </summary>
-        Fail = Fatal,
-
-        /// <summary>
         /// Operation ended with a warning
         /// </summary>
         Warning = 1,

@@ -60,31 +60,4 @@ namespace Siemens.SQLStarter.InstallState
             set { m_ExitMessage = value; }
         }
     }
-
-    /// <summary>
-    /// Status values of an operation result
-    /// </summary>
-    public enum Status
-    {
-        /// <summary>
-        /// Setup succeeded (OperationResult.SetupSucceded)
-        /// </summary>
-        Succeeded = 1,
-
-        /// <summary>
-        /// Reboot needed (OperationResult.IsRebootRequired)
-        /// </summary>
-        RebootNeeded = 1
-    }
-
-    /// <summary>
-    /// Type of the SQL Starter call
-    /// </summary>
-    public enum CallType
-    {
-        /// <summary>
-        /// Call that runs programs instead of the SQL Server setup (TYPE=configuration)
-        /// </summary>
-        ExeExtraction = 1002
-    }
 }

@@ -13,6 +13,7 @@ using Siemens.SQLStarter.Diagnostics;
 using Siemens.SQLStarter.Data;
 using Siemens.SQLStarter.ExceptionHandler;
 using Siemens.SQLStarter.InstallState;
+using Siemens.SQLStarter.Media;
 
 namespace Siemens.SQLStarter.System
 {
@@ -42,7 +43,7 @@ namespace Siemens.SQLStarter.System
         {
             var retCode = ReturnCode.Fatal;
             // set instance registry only for succeeded installation or repair, repair set ExitCode 0
-            if (operationResult.SetupSucceded == (int) Status.Succeeded && operationResult.ExitCode == 0 && operationResult.IsRebootRequired != (int) Status.RebootNeeded && isFullyInstalled != false)
+            if (operationResult.SetupSucceded == (int)GlobalData.InstallationResult.SetupSucceded && operationResult.ExitCode == 0 && operationResult.IsRebootRequired != (int)GlobalData.RebootStatus.RebootRequired && isFullyInstalled != false)
             {
                 CreateVersionRegistryRsPathDictionary();
                 m_Logger.LogMessage(Log.LogTypes.MSG_INFORMATION, MethodBase.GetCurrentMethod().Name, "Setting Registry");
@@ -59,7 +60,7 @@ namespace Siemens.SQLStarter.System
                 m_Logger.LogMessage(Log.LogTypes.MSG_INFORMATION, MethodBase.GetCurrentMethod().Name, operationResult.ExitMessage);
                 retCode = ReturnCode.Success;
             }
-            else if(initializer.SQLCallType == (int)CallType.ExeExtraction && operationResult.ExitCode == 0)
+            else if(initializer.SQLCallType == (int)ActionType.Configure && operationResult.ExitCode == 0)
             {
                 m_Logger.LogMessage(Log.LogTypes.MSG_INFORMATION, MethodBase.GetCurrentMethod().Name, operationResult.ExitMessage);
                 retCode = ReturnCode.Success;

@@ -15,7 +15,6 @@ using Siemens.SQLStarter.Dependency.RegistryInfo;
 using Siemens.SQLStarter.Diagnostics;
 using Siemens.SQLStarter.ErrorHandler;
 using Siemens.SQLStarter.ExceptionHandler;
-using Siemens.SQLStarter.HelpProvider;
 using Siemens.SQLStarter.Inventory;
 using Siemens.SQLStarter.Media;
 using Siemens.SQLStarter.MediaFactory;
@@ -347,7 +346,7 @@ namespace Siemens.SQLStarter.System
             var returnCode = ReturnCode.Information;
             var operationResult = new OperationResult();
             bool checkInstallationComplete = false;
-            m_Ini.WriteToOpFile(GlobalConstants.PLACEHOLDER_ZERO, GlobalConstants.PLACEHOLDER_ZERO, "", GlobalConstants.PLACEHOLDER_ZERO, m_Initializer.OpFile);
+            m_Ini.WriteToOpFile((int)GlobalData.InstallationResult.SetupFailed, (int)GlobalData.InstallationExitCode.ExitCodeSuccess, "", (int)GlobalData.RebootStatus.RebootNotRequired, m_Initializer.OpFile);
             foreach (InstallerAction installerAction in m_InstallerActions)
             {
                 if (installerAction.Version == m_InstallableMedia.Inventory.InventoryData.Version && m_InstallableMedia.Inventory != null && m_InstallableMedia.DataSet != null && installerAction.SqlActionType != ActionType.Uninstall)
@@ -373,27 +372,27 @@ namespace Siemens.SQLStarter.System
             m_Logger.LogMessage(Log.LogTypes.MSG_INFORMATION, MethodBase.GetCurrentMethod().Name,
                                 "Installed completely =" +
                                 checkInstallationComplete);
-            var isExitCodeAccepted = operationResult.ExitCode == GlobalConstants.PLACEHOLDER_ZERO || operationResult.ExitCode == 194 || operationResult.ExitCode == 2;
+            var isExitCodeAccepted = operationResult.ExitCode == (int)GlobalData.InstallationExitCode.ExitCodeSuccess || operationResult.ExitCode == (int)GlobalData.InstallationExitCode.ExitCodeSuccessWithPendingFile || operationResult.ExitCode == (int)GlobalData.InstallationExitCode.ExitCodeNoFeatureInstalled;
             if ((checkInstallationComplete || m_StarterConfig.Options.SqlServerFeatures.Equals("CONN", StringComparison.InvariantCultureIgnoreCase)) && isExitCodeAccepted)
             {
                 operationResult.ReturnCodeStatus = ReturnCode.Success;
-                operationResult.SetupSucceded = GlobalConstants.PLACEHOLDER_ONE;
+                operationResult.SetupSucceded = (int)GlobalData.InstallationResult.SetupSucceded;
             }
             else if (!checkInstallationComplete && isExitCodeAccepted)
             {
                 operationResult.ExitCode = -1;
                 operationResult.ReturnCodeStatus = ReturnCode.Fatal;
-                operationResult.IsRebootRequired = GlobalConstants.PLACEHOLDER_ZERO;
-                operationResult.SetupSucceded = GlobalConstants.PLACEHOLDER_ZERO;
+                operationResult.IsRebootRequired = (int)GlobalData.RebootStatus.RebootNotRequired;
+                operationResult.SetupSucceded = (int)GlobalData.InstallationResult.SetupFailed;
                 m_Logger.LogMessage(Log.LogTypes.MSG_INFORMATION, MethodBase.GetCurrentMethod().Name,
                                     "Exit Message before calling Quit : " + operationResult.ExitMessage);
                 operationResult.ExitMessage = "Info: SQL Installation was not successful";
             }
             else
             {
-                if (operationResult.ExitCode != GlobalConstants.PLACEHOLDER_ZERO || operationResult.SetupSucceded != GlobalConstants.PLACEHOLDER_ONE || operationResult.ReturnCodeStatus != ReturnCode.Success)
+                if (operationResult.ExitCode != (int)GlobalData.InstallationExitCode.ExitCodeSuccess || operationResult.SetupSucceded != (int)GlobalData.InstallationResult.SetupSucceded || operationResult.ReturnCodeStatus != ReturnCode.Success)
                 {
-                    operationResult.SetupSucceded = GlobalConstants.PLACEHOLDER_ZERO;
+                    operationResult.SetupSucceded = (int)GlobalData.InstallationResult.SetupFailed;
                     operationResult.ReturnCodeStatus = ReturnCode.Fatal;
                     m_Logger.LogMessage(Log.LogTypes.MSG_INFORMATION, MethodBase.GetCurrentMethod().Name,
                                        "Exit Message before calling Quit : " + operationResult.ExitMessage);
