@@ -29,8 +29,8 @@ namespace Siemens.SQLStarter.Media
         //Required installation space in MB (min DB+SSMS+RS for install)
         private readonly Dictionary<string, int> m_InstallationSpaceRequired = new Dictionary<string, int>()
         {
-            {"Standard_2014", 3271},
-            {"Express_2014", 1058},
+            {"Standard_2014", GlobalData.STD_2014_SP1_Clean_REQUIREDSPACE},
+            {"Express_2014", GlobalData.EXP_2014_SP1_Clean_REQUIREDSPACE},
             {"Standard_2016", 5593},
             {"Express_2016", 1058},
             {"Standard_2017" , 7000},

@@ -48,7 +48,7 @@ namespace Siemens.SQLStarter.Media
                      GlobalData.RebootStatus.RebootNotRequired, GlobalData.InstallationResult.SetupFailed, ReturnCode.Fatal, installActionType);
             }
 
-            if (installationExitCode == -2068052700 || installationExitCode == -2068052310)
+            if (installationExitCode == GlobalData.ExitCodeIncompatibleNativeClientVersion1 || installationExitCode == GlobalData.ExitCodeIncompatibleNativeClientVersion2)
             {
                 return UpdateOperationResult(-1, "Incompatible version of SQL native Client is installed. Please review the summary.txt logs for further details.",
                    GlobalData.RebootStatus.RebootNotRequired, GlobalData.InstallationResult.SetupFailed, ReturnCode.Fatal, installActionType);
@@ -56,7 +56,7 @@ namespace Siemens.SQLStarter.Media
 
             VerifyInstallation(operationResult,true);
             operationResult = UpdateOperationResultOnActionType(operationResult.ExitCode, operationResult.InstallerAction, starterConfig);
-            if (operationResult.ReturnCodeStatus == 0 || operationResult.ReturnCodeStatus == ReturnCode.Success)
+            if (operationResult.ReturnCodeStatus == ReturnCode.Fatal || operationResult.ReturnCodeStatus == ReturnCode.Success)
             {
                 return operationResult;
             }
@@ -66,7 +66,7 @@ namespace Siemens.SQLStarter.Media
                 operationResult = UpdateExitCode(operationResult.ExitCode, operationResult.InstallerAction, starterConfig);
             }
 
-            if (operationResult.ReturnCodeStatus == ReturnCode.Success || operationResult.ReturnCodeStatus == 0)
+            if (operationResult.ReturnCodeStatus == ReturnCode.Success || operationResult.ReturnCodeStatus == ReturnCode.Fatal)
                 return operationResult;
 
             if (!m_RtmInstalled && operationResult.InstallerAction.SqlActionType != ActionType.Uninstall)
@@ -74,7 +74,7 @@ namespace Siemens.SQLStarter.Media
                 m_Logger.LogMessage(Log.LogTypes.MSG_INFORMATION, MethodBase.GetCurrentMethod().Name, "Calling SetReboot  " + operationResult.ExitCode);
                 operationResult = UpdateRebootCount(operationResult.ExitCode, starterConfig);
             }
-            else if (m_RtmInstalled && m_SpInstalled && operationResult.ExitCode != 0 && operationResult.ExitCode !=194 && operationResult.ExitCode != 2 && operationResult.InstallerAction.SqlActionType != ActionType.Uninstall)
+            else if (m_RtmInstalled && m_SpInstalled && operationResult.ExitCode != 0 && operationResult.ExitCode != (int)GlobalData.InstallationExitCode.ExitCodeSuccessWithPendingFile && operationResult.ExitCode != (int)GlobalData.InstallationExitCode.ExitCodeNoFeatureInstalled && operationResult.InstallerAction.SqlActionType != ActionType.Uninstall)
             {
                 m_Logger.LogMessage(Log.LogTypes.MSG_INFORMATION, MethodBase.GetCurrentMethod().Name, "Calling SetRepairModeStatus and ExitCode is " + operationResult.ExitCode);
                 operationResult = SetRepairMode(operationResult.ExitCode, starterConfig);
@@ -104,9 +104,9 @@ namespace Siemens.SQLStarter.Media
             };
 
             // EXIT Code should be corresponding with rtm or sp.. Uninstall should not trigger this
-            if ((exitCode == 0 || ((exitCode == 2)
+            if ((exitCode == 0 || ((exitCode == (int)GlobalData.InstallationExitCode.ExitCodeNoFeatureInstalled)
                                                       && (installationExitCode.CompareTo(combinedExitCode) == 0)
-                                                      || exitCode == 194)) && (m_RtmInstalled || starterConfig.Options.SqlServerFeatures.Equals("CONN", StringComparison.InvariantCultureIgnoreCase)))
+                                                      || exitCode == (int)GlobalData.InstallationExitCode.ExitCodeSuccessWithPendingFile)) && (m_RtmInstalled || starterConfig.Options.SqlServerFeatures.Equals("CONN", StringComparison.InvariantCultureIgnoreCase)))
             {
                 if (currentInstallerAction.SqlActionType != ActionType.Uninstall)
                 {
@@ -115,7 +115,7 @@ namespace Siemens.SQLStarter.Media
                     return operationResult;
                 }
             }
-            if (!m_RtmInstalled && exitCode == 194)
+            if (!m_RtmInstalled && exitCode == (int)GlobalData.InstallationExitCode.ExitCodeSuccessWithPendingFile)
             {
                 return UpdateOperationResult(0, "Previous program installation created pending file operations on the installation machine.",
                     GlobalData.RebootStatus.RebootRequestOnRepairOrReboot, GlobalData.InstallationResult.SetupSucceded, ReturnCode.Fatal, currentInstallerAction);
@@ -170,7 +170,7 @@ namespace Siemens.SQLStarter.Media
                      currentInstallerAction.SqlActionType == ActionType.Uninstall)
             {
                 if (!string.IsNullOrEmpty(starterConfig.MediaInfo.CheckPfro)
-                    && starterConfig.MediaInfo.CheckPfro.Equals(identifier) && exitCode == 194)
+                    && starterConfig.MediaInfo.CheckPfro.Equals(identifier) && exitCode == (int)GlobalData.InstallationExitCode.ExitCodeSuccessWithPendingFile)
                 {
                     operationResult = VersionUpgradeOrUnInstallWithPendingFile(operationResult.InstallerAction);
                 }
@@ -187,7 +187,7 @@ namespace Siemens.SQLStarter.Media
             }
             else if (currentInstallerAction.SqlActionType == ActionType.Repair)
             {
-                if (exitCode == 0 || exitCode == 194)
+                if (exitCode == 0 || exitCode == (int)GlobalData.InstallationExitCode.ExitCodeSuccessWithPendingFile)
                 {
                     operationResult = UpdateOperationResultOnSuccessfulRepair(operationResult.InstallerAction, exitCode);
                     return operationResult;
@@ -266,20 +266,19 @@ namespace Siemens.SQLStarter.Media
         private OperationResult UpdateOperationResultOnSuccessfulInstallation(int exitCode, InstallerAction currentInstallerAction)
         {
             OperationResult result = new OperationResult();
-            int script = exitCode;
 
-            switch (script)
+            switch (exitCode)
             {
                 case 0:
                     result = UpdateOperationResult(0, "Info: SQL Installation was successful ",
                         GlobalData.RebootStatus.RebootNotRequired, GlobalData.InstallationResult.SetupSucceded, ReturnCode.Success,currentInstallerAction);
                     break;
-                case 194:
+                case (int)GlobalData.InstallationExitCode.ExitCodeSuccessWithPendingFile:
                     result = UpdateOperationResult(0, "Info: SQL Installation was successful with pending file",
                         GlobalData.RebootStatus.RebootRequired, GlobalData.InstallationResult.SetupSucceded, ReturnCode.Success, currentInstallerAction);
                     break;
-                case 2:
-                    result = UpdateOperationResult(2, "No features were updated during the setup execution. The requested features may not be installed or features are already at a higher patch level. Please review the summary.txt logs for further details.",
+                case (int)GlobalData.InstallationExitCode.ExitCodeNoFeatureInstalled:
+                    result = UpdateOperationResult((int)GlobalData.InstallationExitCode.ExitCodeNoFeatureInstalled, "No features were updated during the setup execution. The requested features may not be installed or features are already at a higher patch level. Please review the summary.txt logs for further details.",
                         GlobalData.RebootStatus.RebootNotRequired, GlobalData.InstallationResult.SetupSucceded, ReturnCode.Success, currentInstallerAction);
                     break;
             }
@@ -498,8 +497,8 @@ namespace Siemens.SQLStarter.Media
                     operationResult.ExitCode = -1;
                     operationResult.ExitMessage = "Instance name not found in the system for Service Pack installation ";
                     operationResult.ReturnCodeStatus = ReturnCode.Fatal;
-                    operationResult.IsRebootRequired = 0;
-                    operationResult.SetupSucceded = 0;
+                    operationResult.IsRebootRequired = (int)GlobalData.RebootStatus.RebootNotRequired;
+                    operationResult.SetupSucceded = (int)GlobalData.InstallationResult.SetupFailed;
                     return operationResult;
                 }
             }
@@ -578,8 +577,8 @@ namespace Siemens.SQLStarter.Media
                 operationResult.ExitCode = -1;
                 operationResult.ExitMessage = "SQL Server installation not possible, extraction of SQL media failed ";
                 operationResult.ReturnCodeStatus = ReturnCode.Fatal;
-                operationResult.IsRebootRequired = 0;
-                operationResult.SetupSucceded = 0;
+                operationResult.IsRebootRequired = (int)GlobalData.RebootStatus.RebootNotRequired;
+                operationResult.SetupSucceded = (int)GlobalData.InstallationResult.SetupFailed;
                 return operationResult;
             }
             initializer.SetUpFilePath = m_ExtractPath + @"\setup.exe";

@@ -131,8 +131,8 @@ namespace Siemens.SQLStarter.Media
                     if (checkServicePackEXEPath == ReturnCode.Fatal)
                     {
                         returnCodeAfterPreInstall.ExitMessage = "Service Pack exe not found";
-                        returnCodeAfterPreInstall.SetupSucceded = 0;
-                        returnCodeAfterPreInstall.IsRebootRequired = 0;
+                        returnCodeAfterPreInstall.SetupSucceded = (int)GlobalData.InstallationResult.SetupFailed;
+                        returnCodeAfterPreInstall.IsRebootRequired = (int)GlobalData.RebootStatus.RebootNotRequired;
                         returnCodeAfterPreInstall.ExitCode = -1;
                         returnCodeAfterPreInstall.ReturnCodeStatus = ReturnCode.Fatal;
                         return returnCodeAfterPreInstall;
@@ -154,8 +154,8 @@ namespace Siemens.SQLStarter.Media
                     {
                         returnCodeAfterPreInstall.ExitCode = -1;
                         returnCodeAfterPreInstall.ExitMessage = "UnInstallation of the SQL Server "+ returnCodeAfterPreInstall.InstallerAction.Version + " is not successful.";
-                        returnCodeAfterPreInstall.IsRebootRequired = 2;
-                        returnCodeAfterPreInstall.SetupSucceded = 1;
+                        returnCodeAfterPreInstall.IsRebootRequired = (int)GlobalData.RebootStatus.RebootRequestOnRepairOrReboot;
+                        returnCodeAfterPreInstall.SetupSucceded = (int)GlobalData.InstallationResult.SetupSucceded;
                         returnCodeAfterPreInstall.ReturnCodeStatus = ReturnCode.Fatal;
                         return returnCodeAfterPreInstall;
                     }
@@ -190,7 +190,7 @@ namespace Siemens.SQLStarter.Media
 
             int installationExitCodeAndBinary = installationExitCode & 0xff;
             // since binary value is not always 0,it cannot be added while checking the exit code value
-            if (installationExitCode == -2068052700 || installationExitCode == -2068052310)
+            if (installationExitCode == GlobalData.ExitCodeIncompatibleNativeClientVersion1 || installationExitCode == GlobalData.ExitCodeIncompatibleNativeClientVersion2)
             {
                 installationExitCodeAndBinary = installationExitCode;
             }

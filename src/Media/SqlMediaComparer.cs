@@ -210,9 +210,9 @@ namespace Siemens.SQLStarter.Media
                     {
                         ExitCode = -1,
                         ExitMessage = "Reporting Services must be uninstalled. Make any necessary backup of your reports before upgrading to SQL Server 2017",
-                        SetupSucceded = 1,
+                        SetupSucceded = (int)GlobalData.InstallationResult.SetupSucceded,
                         ReturnCodeStatus = ReturnCode.Fatal,
-                        IsRebootRequired = 0
+                        IsRebootRequired = (int)GlobalData.RebootStatus.RebootNotRequired
                     };
 
                     throw new SqlInstallationException(op.ExitMessage, op);
@@ -400,8 +400,8 @@ namespace Siemens.SQLStarter.Media
                 this.m_Logger.LogMessage(Log.LogTypes.MSG_ERROR, MethodBase.GetCurrentMethod().Name, "Exiting Installation as Installed OS is 32Bit and to be Installed Media is 64Bit");
                 opr.ExitCode = -1;
                 opr.ExitMessage = "Exiting Installation as Installed OS is 32Bit and to be Installed Media is 64Bit";
-                opr.SetupSucceded = 1;
-                opr.IsRebootRequired = 0;
+                opr.SetupSucceded = (int)GlobalData.InstallationResult.SetupSucceded;
+                opr.IsRebootRequired = (int)GlobalData.RebootStatus.RebootNotRequired;
                 throw new SqlInstallationException(opr.ExitMessage, opr);
             }
         }
@@ -420,8 +420,8 @@ namespace Siemens.SQLStarter.Media
             {
                 opr.ExitCode = 0;
                 opr.ExitMessage = "Higher version of SQL Server already installed. No need to run the installation.";
-                opr.SetupSucceded = 1;
-                opr.IsRebootRequired = 0;
+                opr.SetupSucceded = (int)GlobalData.InstallationResult.SetupSucceded;
+                opr.IsRebootRequired = (int)GlobalData.RebootStatus.RebootNotRequired;
                 throw new SqlInstallationException(opr.ExitMessage, opr);
             }
 
@@ -429,8 +429,8 @@ namespace Siemens.SQLStarter.Media
             {
                 opr.ExitCode = 0;
                 opr.ExitMessage = "Standard or Enterprise edition of " + systemInventory.Inventory.InventoryData.Version + " found, hence upgrade to " + sqlConfigurationInventory.Inventory.InventoryData.Version + " Express not possible.";
-                opr.SetupSucceded = 1;
-                opr.IsRebootRequired = 0;
+                opr.SetupSucceded = (int)GlobalData.InstallationResult.SetupSucceded;
+                opr.IsRebootRequired = (int)GlobalData.RebootStatus.RebootNotRequired;
                 throw new SqlInstallationException(opr.ExitMessage, opr);
             }
 
@@ -438,8 +438,8 @@ namespace Siemens.SQLStarter.Media
             {
                 opr.ExitCode = -1;
                 opr.ExitMessage = systemInventory.Inventory.InventoryData.IsX86 ? "Previous version of SQL is installed under WOW, hence to install the instance please provide 32 bit media.." : "Previous version of SQL is installed under Native, hence to install the instance please provide 64 bit media..";
-                opr.SetupSucceded = 1;
-                opr.IsRebootRequired = 0;
+                opr.SetupSucceded = (int)GlobalData.InstallationResult.SetupSucceded;
+                opr.IsRebootRequired = (int)GlobalData.RebootStatus.RebootNotRequired;
                 throw new SqlInstallationException(opr.ExitMessage, opr);
             }
         }
@@ -466,9 +466,9 @@ namespace Siemens.SQLStarter.Media
                     {
                         ExitCode = -1,
                         ExitMessage = systemInventory.Inventory.InventoryData.Version + " SP " + systemInventory.Inventory.InventoryData.ServicePack + " is not supported for version upgrade",
-                        SetupSucceded = 1,
+                        SetupSucceded = (int)GlobalData.InstallationResult.SetupSucceded,
                         ReturnCodeStatus = ReturnCode.Fatal,
-                        IsRebootRequired = 0
+                        IsRebootRequired = (int)GlobalData.RebootStatus.RebootNotRequired
                     };
                     throw new SqlInstallationException(op.ExitMessage, op);
                 }
@@ -494,9 +494,9 @@ namespace Siemens.SQLStarter.Media
                 {
                     ExitCode = -1,
                     ExitMessage = systemInventory.Inventory.InventoryData.Version + " SP " + systemInventory.Inventory.InventoryData.ServicePack + " is not supported for version upgrade",
-                    SetupSucceded = 1,
+                    SetupSucceded = (int)GlobalData.InstallationResult.SetupSucceded,
                     ReturnCodeStatus = ReturnCode.Fatal,
-                    IsRebootRequired = 0
+                    IsRebootRequired = (int)GlobalData.RebootStatus.RebootNotRequired
                 };
                 throw new SqlInstallationException(op.ExitMessage, op);
             }
@@ -531,8 +531,8 @@ namespace Siemens.SQLStarter.Media
                 case ComparisonResult.Lower:
                     opr.ExitCode = 0;
                     opr.ExitMessage = "Higher version of SQL Server already installed. No need to run the installation.";
-                    opr.SetupSucceded = 1;
-                    opr.IsRebootRequired = 0;
+                    opr.SetupSucceded = (int)GlobalData.InstallationResult.SetupSucceded;
+                    opr.IsRebootRequired = (int)GlobalData.RebootStatus.RebootNotRequired;
                     throw new SqlInstallationException(opr.ExitMessage, opr);
             }
 

@@ -126,10 +126,10 @@ namespace Siemens.SQLStarter.System
             var activeProduct = m_SqlConfigurationInventory.InventoryData.Edition + "_" + m_SqlConfigurationInventory.InventoryData.Version;
             if (m_PreRequisite.CheckAvailableDiskFreeSpace(activeProduct) == ReturnCode.Fatal)
             {
-                operationResult.SetupSucceded = 0;
+                operationResult.SetupSucceded = (int)GlobalData.InstallationResult.SetupFailed;
                 operationResult.ExitCode = -1;
                 operationResult.ExitMessage = "Not enough diskspace found on System files drive";
-                operationResult.IsRebootRequired = 0;
+                operationResult.IsRebootRequired = (int)GlobalData.RebootStatus.RebootNotRequired;
                 returnCode = m_QuitSqlStarter.QuitStarter(operationResult, m_StarterConfig, m_Initializer);
             }
             return returnCode;
@@ -252,18 +252,18 @@ namespace Siemens.SQLStarter.System
 
             if (returnCode == ReturnCode.Fatal)
             {
-                operationResult.SetupSucceded = 0;
+                operationResult.SetupSucceded = (int)GlobalData.InstallationResult.SetupFailed;
                 operationResult.ExitCode = -1;
-                operationResult.IsRebootRequired = 0;
+                operationResult.IsRebootRequired = (int)GlobalData.RebootStatus.RebootNotRequired;
                 operationResult.ExitMessage = "Setup EXE not found";
                 returnCode = m_QuitSqlStarter.QuitStarter(operationResult, m_StarterConfig, m_Initializer);
             }
 
             if (returnCode == ReturnCode.Warning)
             {
-                operationResult.SetupSucceded = 0;
+                operationResult.SetupSucceded = (int)GlobalData.InstallationResult.SetupFailed;
                 operationResult.ExitCode = -1;
-                operationResult.IsRebootRequired = 0;
+                operationResult.IsRebootRequired = (int)GlobalData.RebootStatus.RebootNotRequired;
                 operationResult.ExitMessage = "SQL Server installation media on a network share or in a custom folder can cause installation failure if the total length of the path exceeds";
                 returnCode = m_QuitSqlStarter.QuitStarter(operationResult, m_StarterConfig, m_Initializer); 
                 
@@ -428,8 +428,8 @@ namespace Siemens.SQLStarter.System
             var operationResult = new OperationResult();
             operationResult.ExitCode = -1;
             operationResult.ExitMessage = message;
-            operationResult.SetupSucceded = 0;
-            operationResult.IsRebootRequired = 0;
+            operationResult.SetupSucceded = (int)GlobalData.InstallationResult.SetupFailed;
+            operationResult.IsRebootRequired = (int)GlobalData.RebootStatus.RebootNotRequired;
             var returnCode = m_QuitSqlStarter.QuitStarter(operationResult, m_StarterConfig, m_Initializer);
             return returnCode;
         }
@@ -442,8 +442,8 @@ namespace Siemens.SQLStarter.System
             }
             operationResult.ExitCode = -1;
             operationResult.ExitMessage = exception.Message;
-            operationResult.SetupSucceded = 0;
-            operationResult.IsRebootRequired = 0;
+            operationResult.SetupSucceded = (int)GlobalData.InstallationResult.SetupFailed;
+            operationResult.IsRebootRequired = (int)GlobalData.RebootStatus.RebootNotRequired;
             m_Logger.LogMessage(Log.LogTypes.MSG_ERROR, MethodBase.GetCurrentMethod().Name, ExceptionInfo.GetFormattedExceptionMessage(exception));
             var returnCode = m_QuitSqlStarter.QuitStarter(operationResult, m_StarterConfig, m_Initializer);
             return returnCode;
