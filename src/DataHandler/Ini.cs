@@ -9,7 +9,7 @@ namespace Siemens.SQLStarter.DataHandler
     using Dependency.FileSystem;
     using Dependency.Logger;
     using Diagnostics;
-    using Exception=ExceptionHandler.ExceptionInfo;
+    using ExceptionHandler;
 
     public class Ini : IIni
     {
@@ -72,47 +72,47 @@ namespace Siemens.SQLStarter.DataHandler
                     }
                 }
 
-                return sectionDictionary == null ? null : LoadSectionPameterToObject(dataType, sectionDictionary);
+                return sectionDictionary == null ? null : LoadSectionParameterToObject(dataType, sectionDictionary);
             }
             catch (global::System.Runtime.InteropServices.InvalidComObjectException invalidComObjectException)
             {
                 m_Logger.LogMessage(Log.LogTypes.MSG_INFORMATION, MethodBase.GetCurrentMethod().Name,
-                                    "Failed to read Section Parameters - " + Exception.GetFormattedExceptionMessage(invalidComObjectException));
+                                    "Failed to read Section Parameters - " + ExceptionInfo.GetFormattedExceptionMessage(invalidComObjectException));
                 return null;
             }
             catch (TypeLoadException typeLoadException)
             {
                 m_Logger.LogMessage(Log.LogTypes.MSG_INFORMATION, MethodBase.GetCurrentMethod().Name,
-                                    "Failed to read Section Parameters - " + Exception.GetFormattedExceptionMessage(typeLoadException));
+                                    "Failed to read Section Parameters - " + ExceptionInfo.GetFormattedExceptionMessage(typeLoadException));
                 return null;
             }
             catch (global::System.Runtime.InteropServices.COMException comException)
             {
                 m_Logger.LogMessage(Log.LogTypes.MSG_INFORMATION, MethodBase.GetCurrentMethod().Name,
-                                    "Failed to read Section Parameters - " + Exception.GetFormattedExceptionMessage(comException));
+                                    "Failed to read Section Parameters - " + ExceptionInfo.GetFormattedExceptionMessage(comException));
                 return null;
             }
             catch (InvalidOperationException invalidOperationException)
             {
                 m_Logger.LogMessage(Log.LogTypes.MSG_INFORMATION, MethodBase.GetCurrentMethod().Name,
-                                    "Failed to read Section Parameters - " + Exception.GetFormattedExceptionMessage(invalidOperationException));
+                                    "Failed to read Section Parameters - " + ExceptionInfo.GetFormattedExceptionMessage(invalidOperationException));
                 return null;
             }
             catch (NotSupportedException notSupportedException)
             {
                 m_Logger.LogMessage(Log.LogTypes.MSG_INFORMATION, MethodBase.GetCurrentMethod().Name,
-                                    "Failed to read Section Parameters - " + Exception.GetFormattedExceptionMessage(notSupportedException));
+                                    "Failed to read Section Parameters - " + ExceptionInfo.GetFormattedExceptionMessage(notSupportedException));
                 return null;
             }
             catch (MemberAccessException memberAccessException)
             {
                 m_Logger.LogMessage(Log.LogTypes.MSG_INFORMATION, MethodBase.GetCurrentMethod().Name,
-                                    "Failed to read Section Parameters - " + Exception.GetFormattedExceptionMessage(memberAccessException));
+                                    "Failed to read Section Parameters - " + ExceptionInfo.GetFormattedExceptionMessage(memberAccessException));
                 return null; ;
             }
         }
 
-        private object LoadSectionPameterToObject(Type dataType, Dictionary<string, string> sectionDictionary)
+        private object LoadSectionParameterToObject(Type dataType, Dictionary<string, string> sectionDictionary)
         {
             object sectionDataList;
             try
@@ -139,61 +139,61 @@ namespace Siemens.SQLStarter.DataHandler
             catch (TargetException targetException)
             {
                 m_Logger.LogMessage(Log.LogTypes.MSG_INFORMATION, MethodBase.GetCurrentMethod().Name,
-                                 "Reading Section Parameters Failed -" + Exception.GetFormattedExceptionMessage(targetException));
+                                 "Reading Section Parameters Failed -" + ExceptionInfo.GetFormattedExceptionMessage(targetException));
                 return null;
             }
             catch (TargetParameterCountException targetParameterCountException)
             {
                 m_Logger.LogMessage(Log.LogTypes.MSG_INFORMATION, MethodBase.GetCurrentMethod().Name,
-                                 "Reading Section Parameters Failed -" + Exception.GetFormattedExceptionMessage(targetParameterCountException));
+                                 "Reading Section Parameters Failed -" + ExceptionInfo.GetFormattedExceptionMessage(targetParameterCountException));
                 return null;
             }
             catch (MethodAccessException methodAccessException)
             {
                 m_Logger.LogMessage(Log.LogTypes.MSG_INFORMATION, MethodBase.GetCurrentMethod().Name,
-                                 "Reading Section Parameters Failed -" + Exception.GetFormattedExceptionMessage(methodAccessException));
+                                 "Reading Section Parameters Failed -" + ExceptionInfo.GetFormattedExceptionMessage(methodAccessException));
                 return null;
             }
             catch (TargetInvocationException targetInvocationException)
             {
                 m_Logger.LogMessage(Log.LogTypes.MSG_INFORMATION, MethodBase.GetCurrentMethod().Name,
-                                 "Reading Section Parameters Failed -" + Exception.GetFormattedExceptionMessage(targetInvocationException));
+                                 "Reading Section Parameters Failed -" + ExceptionInfo.GetFormattedExceptionMessage(targetInvocationException));
                 return null;
             }
             catch (TypeLoadException typeLoadException)
             {
                 m_Logger.LogMessage(Log.LogTypes.MSG_INFORMATION, MethodBase.GetCurrentMethod().Name,
-                                 "Reading Section Parameters Failed -" + Exception.GetFormattedExceptionMessage(typeLoadException));
+                                 "Reading Section Parameters Failed -" + ExceptionInfo.GetFormattedExceptionMessage(typeLoadException));
                 return null;
             }
             catch (InvalidOperationException invalidOperationException)
             {
                 m_Logger.LogMessage(Log.LogTypes.MSG_INFORMATION, MethodBase.GetCurrentMethod().Name,
-                                 "Reading Section Parameters Failed -" + Exception.GetFormattedExceptionMessage(invalidOperationException));
+                                 "Reading Section Parameters Failed -" + ExceptionInfo.GetFormattedExceptionMessage(invalidOperationException));
                 return null;
             }
             catch (NotSupportedException notSupportedException)
             {
                 m_Logger.LogMessage(Log.LogTypes.MSG_INFORMATION, MethodBase.GetCurrentMethod().Name,
-                                 "Reading Section Parameters Failed -" + Exception.GetFormattedExceptionMessage(notSupportedException));
+                                 "Reading Section Parameters Failed -" + ExceptionInfo.GetFormattedExceptionMessage(notSupportedException));
                 return null;
             }
             catch (MemberAccessException memberAccessException)
             {
                 m_Logger.LogMessage(Log.LogTypes.MSG_INFORMATION, MethodBase.GetCurrentMethod().Name,
-                                 "Reading Section Parameters Failed -" + Exception.GetFormattedExceptionMessage(memberAccessException));
+                                 "Reading Section Parameters Failed -" + ExceptionInfo.GetFormattedExceptionMessage(memberAccessException));
                 return null;
             }
             catch (global::System.Runtime.InteropServices.InvalidComObjectException invalidComObjectException)
             {
                 m_Logger.LogMessage(Log.LogTypes.MSG_INFORMATION, MethodBase.GetCurrentMethod().Name,
-                                 "Reading Section Parameters Failed -" + Exception.GetFormattedExceptionMessage(invalidComObjectException));
+                                 "Reading Section Parameters Failed -" + ExceptionInfo.GetFormattedExceptionMessage(invalidComObjectException));
                 return null;
             }
             catch (global::System.Runtime.InteropServices.COMException comException)
             {
                 m_Logger.LogMessage(Log.LogTypes.MSG_INFORMATION, MethodBase.GetCurrentMethod().Name,
-                                 "Reading Section Parameters Failed -" + Exception.GetFormattedExceptionMessage(comException));
+                                 "Reading Section Parameters Failed -" + ExceptionInfo.GetFormattedExceptionMessage(comException));
                 return null;
             }
             return sectionDataList;
@@ -221,13 +221,13 @@ namespace Siemens.SQLStarter.DataHandler
             catch (ArgumentOutOfRangeException argumentOutOfRangeException)
             {
                 m_Logger.LogMessage(Log.LogTypes.MSG_INFORMATION, MethodBase.GetCurrentMethod().Name,
-                                 "Dictionary Creation Failed - " + Exception.GetFormattedExceptionMessage(argumentOutOfRangeException));
+                                 "Dictionary Creation Failed - " + ExceptionInfo.GetFormattedExceptionMessage(argumentOutOfRangeException));
                 return null;
             }
             catch (ArgumentException argumentException)
             {
                 m_Logger.LogMessage(Log.LogTypes.MSG_INFORMATION, MethodBase.GetCurrentMethod().Name,
-                                 "Dictionary Creation Failed - " + Exception.GetFormattedExceptionMessage(argumentException));
+                                 "Dictionary Creation Failed - " + ExceptionInfo.GetFormattedExceptionMessage(argumentException));
                 return null;
             }
         }
@@ -296,21 +296,21 @@ namespace Siemens.SQLStarter.DataHandler
             }
             catch (ArgumentException argumentException)
             {
-                m_Logger.LogMessage(Log.LogTypes.MSG_INFORMATION, MethodBase.GetCurrentMethod().Name, "Writing Parameter " + parameterName + " to file " + fileName + " failed - exception" + Exception.GetFormattedExceptionMessage(argumentException));
+                m_Logger.LogMessage(Log.LogTypes.MSG_INFORMATION, MethodBase.GetCurrentMethod().Name, "Writing Parameter " + parameterName + " to file " + fileName + " failed - exception" + ExceptionInfo.GetFormattedExceptionMessage(argumentException));
                 return -1;
             }
             catch(InvalidOperationException invalidOperationException)
             {
                 m_Logger.LogMessage(Log.LogTypes.MSG_INFORMATION, MethodBase.GetCurrentMethod().Name,
                                      "Writing Parameter " + parameterName + " to file " + fileName + " failed - exception" +
-                                     Exception.GetFormattedExceptionMessage(invalidOperationException));
+                                     ExceptionInfo.GetFormattedExceptionMessage(invalidOperationException));
                 return -1;
             }
             catch (TypeLoadException typeLoadException)
             {
                 m_Logger.LogMessage(Log.LogTypes.MSG_INFORMATION, MethodBase.GetCurrentMethod().Name,
                                      "Writing Parameter " + parameterName + " to file " + fileName + " failed - exception" +
-                                     Exception.GetFormattedExceptionMessage(typeLoadException));
+                                     ExceptionInfo.GetFormattedExceptionMessage(typeLoadException));
                 return -1;
             }
         }
@@ -362,7 +362,7 @@ namespace Siemens.SQLStarter.DataHandler
             }
             catch (ArgumentException argumentException)
             {
-                m_Logger.LogMessage(Log.LogTypes.MSG_INFORMATION, MethodBase.GetCurrentMethod().Name, "Writing Parameter " + parameterName + " to file " + fileName + " failed - exception" + Exception.GetFormattedExceptionMessage(argumentException));
+                m_Logger.LogMessage(Log.LogTypes.MSG_INFORMATION, MethodBase.GetCurrentMethod().Name, "Writing Parameter " + parameterName + " to file " + fileName + " failed - exception" + ExceptionInfo.GetFormattedExceptionMessage(argumentException));
                 return ReturnCode.Fatal;
             }
         }

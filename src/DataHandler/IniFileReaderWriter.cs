@@ -201,12 +201,12 @@ namespace Siemens.SQLStarter.DataHandler
 
             try
             {
-            foreach (string pair2 in sections)
+            foreach (string section in sections)
             {
-                strToSave += "[" + pair2 + "]\r\n";
+                strToSave += "[" + section + "]\r\n";
                 foreach (SectionPair pair in inifilekeyPairs.Keys)
                 {
-                    if (pair.Section == pair2)
+                    if (pair.Section == section)
                     {
                         tmpVal = (string)inifilekeyPairs[pair];
                         if (tmpVal != null)

@@ -258,8 +258,8 @@ namespace Siemens.SQLStarter.Inventory
                     m_Logger.LogMessage(Log.LogTypes.MSG_INFORMATION, MethodBase.GetCurrentMethod().Name,
                         "Patch Level    :   " + patchLevel);
                 }
-                string drive = internalName.Split('.')[0];
-                if (!string.IsNullOrEmpty(drive) && m_InstanceVersionDictionary.TryGetValue(drive, out version))
+                string versionPrefix = internalName.Split('.')[0];
+                if (!string.IsNullOrEmpty(versionPrefix) && m_InstanceVersionDictionary.TryGetValue(versionPrefix, out version))
                 {
                     if (logValues)
                     {

@@ -271,7 +271,7 @@ namespace Siemens.SQLStarter.Media
 
         public ReturnCode CheckAvailableDiskFreeSpace(string mediaVersion)
         {
-            ulong allocatedSpace;
+            ulong freeBytesAvailable;
             ulong totalSpace;
 
             // For windows XP GetDiskFreeSpaceEx API [sometimes] gets affected by reserved space  XPSP3 bug#1540386 (see microsoft articles on GetDiskFreeSpaceEx )
@@ -285,7 +285,7 @@ namespace Siemens.SQLStarter.Media
 
             ulong availableFreeSpaceBytes;
 
-            var bRes = NativeMethods.GetDiskFreeSpaceEx(m_EnvironmentAdapter.GetEnvironmentVariableValue("SystemDrive"), out allocatedSpace,
+            var bRes = NativeMethods.GetDiskFreeSpaceEx(m_EnvironmentAdapter.GetEnvironmentVariableValue("SystemDrive"), out freeBytesAvailable,
                 out totalSpace, out availableFreeSpaceBytes);
             if (!bRes)
             {

@@ -462,7 +462,7 @@ namespace Siemens.SQLStarter.Media
 
             if (action.SqlActionType == ActionType.Install)
             {
-                bool ispreviousVersionResiduesCleaned = CLeanUpResidualFiles(initializer);
+                bool ispreviousVersionResiduesCleaned = CleanUpResidualFiles(initializer);
                 m_Logger.LogMessage(Log.LogTypes.MSG_INFORMATION, MethodBase.GetCurrentMethod().Name, ispreviousVersionResiduesCleaned ? "Successfully cleaned previous version residual files" : "Not able to clean residual files");
             }
 
@@ -491,7 +491,7 @@ namespace Siemens.SQLStarter.Media
 
             if (action.SqlActionType == ActionType.ServicePackUpdate)
             {
-                isInstanceFound = FindInstananceName();
+                isInstanceFound = FindInstanceName();
                 if (isInstanceFound == false)
                 {
                     operationResult.ExitCode = -1;
@@ -518,7 +518,7 @@ namespace Siemens.SQLStarter.Media
         /// </summary>
         /// <param name="initializer">env variable related properties are present</param>
         /// <returns>outcome true/false</returns>
-        private bool CLeanUpResidualFiles(SqlStarterInitializer initializer)
+        private bool CleanUpResidualFiles(SqlStarterInitializer initializer)
         {
             m_Logger.LogMessage(Log.LogTypes.MSG_INFORMATION, MethodBase.GetCurrentMethod().Name, "Checking for un-used residual files from previous installation");
             m_Logger.LogMessage(Log.LogTypes.MSG_INFORMATION, MethodBase.GetCurrentMethod().Name, "Microsoft SQL Server path : " + initializer.ProgramFiles);
@@ -568,8 +568,8 @@ namespace Siemens.SQLStarter.Media
             int exitCode = -1;
             string setupPath = initializer.SetUpFilePath;
             m_ExtractPath = initializer.ExtractPath;
-            string iCommandLine = m_DataSet.GetExtractMediaCommand();
-            exitCode = m_ProcessAdapter.ExecuteCommandLine("\"" + setupPath + "\"", iCommandLine + "\"" + m_ExtractPath + "\"");
+            string commandLine = m_DataSet.GetExtractMediaCommand();
+            exitCode = m_ProcessAdapter.ExecuteCommandLine("\"" + setupPath + "\"", commandLine + "\"" + m_ExtractPath + "\"");
 
             m_Logger.LogMessage(Log.LogTypes.MSG_INFORMATION, MethodBase.GetCurrentMethod().Name, "Extraction Exit Code: " + exitCode);
             if (exitCode != 0 || !(m_IoAdapter.IsFileExist(m_ExtractPath + @"\setup.exe")))
@@ -630,13 +630,13 @@ namespace Siemens.SQLStarter.Media
         /// <returns>status</returns>
         private ReturnCode UpdateConfigFile(SqlStarterInitializer initializer)
         {
-            string destinationDirve = m_Ini.ReadParamValue("SETUPREQUESTS", "DestinationDrive", initializer.OpFile);
+            string destinationDrive = m_Ini.ReadParamValue("SETUPREQUESTS", "DestinationDrive", initializer.OpFile);
             string destinationPath = m_Ini.ReadParamValue("SETUPREQUESTS", "DestinationPath", initializer.OpFile);
-            if (string.IsNullOrEmpty(destinationDirve))
+            if (string.IsNullOrEmpty(destinationDrive))
             {
                 return ReturnCode.Information;
             }
-            initializer.SQLDir = destinationDirve + @":\" + destinationPath;
+            initializer.SQLDir = destinationDrive + @":\" + destinationPath;
             int status = m_Ini.WriteParamValue("OPTIONS", "INSTANCEDIR", "\"" + initializer.SQLDir + "\"", initializer.TempControlFile);
             if (status < 0)
             {
@@ -708,7 +708,7 @@ namespace Siemens.SQLStarter.Media
         /// Find whether the instance name is already present in case of Service pack updation
         /// </summary>
         /// <returns>returns true if the instance name is found</returns>
-        private bool FindInstananceName()
+        private bool FindInstanceName()
         {
             var systemInventoryBeforeSPInstall = m_SystemInventory.GetInventory(false);
             foreach (var item in systemInventoryBeforeSPInstall.Where(item => item.InventoryData.Edition.Equals(m_Inventory.InventoryData.Edition) && item.InventoryData.Version.Equals(m_Inventory.InventoryData.Version) && item.InventoryData.InstanceName.Equals(m_Inventory.InventoryData.InstanceName, StringComparison.InvariantCultureIgnoreCase) && item.InventoryData.IsX86.Equals(m_Inventory.InventoryData.IsX86)))

@@ -34,8 +34,6 @@ namespace Siemens.SQLStarter.Media
         private readonly IProcessAdapter m_ProcessAdapter;
         private readonly IIni m_Ini;
         private readonly ISystemAdapter m_EnvironmentVariable;
-        private bool useOpFileInstanceActionsTrue;
-        private int m_RebootRequiredState;
         private string m_ExtractPath;
         private static bool m_Extracted;
         private bool m_SpSetupFileChangeRequired;
@@ -203,11 +201,11 @@ namespace Siemens.SQLStarter.Media
         {
             m_Logger.LogMessage(Log.LogTypes.MSG_INFORMATION, MethodBase.GetCurrentMethod().Name, "ACTION_TYPE :   Repair");
             int exitCode;
-            string iSFilePath = initializer.SetUpFilePath;
-            string iCommandLine = m_DataSet.GetRepairCommand(starterConfig.Options.SqlServerInstanceName, initializer.InstallationMode, m_Inventory.InventoryData.Edition);
-            if (!string.IsNullOrEmpty(iCommandLine) && !string.IsNullOrEmpty(iSFilePath))
+            string setupPath = initializer.SetUpFilePath;
+            string commandLine = m_DataSet.GetRepairCommand(starterConfig.Options.SqlServerInstanceName, initializer.InstallationMode, m_Inventory.InventoryData.Edition);
+            if (!string.IsNullOrEmpty(commandLine) && !string.IsNullOrEmpty(setupPath))
             {
-              exitCode = m_ProcessAdapter.ExecuteCommandLine("\"" + iSFilePath + "\"", iCommandLine);           
+              exitCode = m_ProcessAdapter.ExecuteCommandLine("\"" + setupPath + "\"", commandLine);           
                 return exitCode;
         }
             m_Logger.LogMessage(Log.LogTypes.MSG_ERROR, MethodBase.GetCurrentMethod().Name, "Setup File Path or framed command line  is NULL/empty");
@@ -241,11 +239,11 @@ namespace Siemens.SQLStarter.Media
         {
             m_Logger.LogMessage(Log.LogTypes.MSG_INFORMATION, MethodBase.GetCurrentMethod().Name, "ACTION_TYPE :   Install");
             int exitCode;
-            string iSFilePath = initializer.SetUpFilePath;
-            string iCommandLine = m_DataSet.GetInstallCommand(initializer.InstallationMode, initializer.TempControlFile);
-            if (!string.IsNullOrEmpty(iCommandLine) && !string.IsNullOrEmpty(iSFilePath))
+            string setupPath = initializer.SetUpFilePath;
+            string commandLine = m_DataSet.GetInstallCommand(initializer.InstallationMode, initializer.TempControlFile);
+            if (!string.IsNullOrEmpty(commandLine) && !string.IsNullOrEmpty(setupPath))
             {
-                exitCode = m_ProcessAdapter.ExecuteCommandLine("\"" + iSFilePath + "\"", iCommandLine);
+                exitCode = m_ProcessAdapter.ExecuteCommandLine("\"" + setupPath + "\"", commandLine);
                 return exitCode;
             }
             m_Logger.LogMessage(Log.LogTypes.MSG_ERROR, MethodBase.GetCurrentMethod().Name, "Setup File Path or framed command line  is NULL/empty");
@@ -300,7 +298,7 @@ namespace Siemens.SQLStarter.Media
         }
 
 
-        private int SpCommandLineExecution(List<string> ilist)
+        private int SpCommandLineExecution(List<string> paramList)
         {
             try
             {
@@ -318,7 +316,7 @@ namespace Siemens.SQLStarter.Media
                 // if exception is thrown, just skip the dialog configuration
                 m_Logger.LogMessage(Log.LogTypes.MSG_ERROR, MethodBase.GetCurrentMethod().Name, "Unable to open Message Box " + e.Message);
             }
-            int exitCode = m_ProcessAdapter.ExecuteCommandLine("\"" + ilist.First() + "\"", ilist.Last());    // save the installer return code, but don't take action yet
+            int exitCode = m_ProcessAdapter.ExecuteCommandLine("\"" + paramList.First() + "\"", paramList.Last());    // save the installer return code, but don't take action yet
 
             m_Logger.LogMessage(Log.LogTypes.MSG_INFORMATION, MethodBase.GetCurrentMethod().Name, (exitCode == -1 ? "***SP update command Line execution FAILED*** -- CALLING WAIT WINDOW to get close" : "SP update command Line execution SUCCESSFUL  -- CALLING WAIT WINDOW to get close"));
             WaitWindow.waitWindowFlag = true;
@@ -393,18 +391,18 @@ namespace Siemens.SQLStarter.Media
         private string GetSetupExePathForUninstallation(SqlMediaVersionEdition.Version version)
         {
             string setupFilePath = null;
-            string step1Directory = string.Empty;
-            string step2Directory = string.Empty;
+            string versionKeyName = string.Empty;
+            string bootstrapSubFolder = string.Empty;
             CreateVersionPathDictionary();
             m_Logger.LogMessage(Log.LogTypes.MSG_INFORMATION, MethodBase.GetCurrentMethod().Name, "Fetching Setup exe path for Un-Installation");
-            var step0Directory = m_Inventory.InventoryData.IsX86 ? @"SOFTWARE\Wow6432Node\Microsoft\Microsoft SQL Server\" : @"Software\Microsoft\Microsoft SQL Server\";
+            var sqlServerKeyPath = m_Inventory.InventoryData.IsX86 ? @"SOFTWARE\Wow6432Node\Microsoft\Microsoft SQL Server\" : @"Software\Microsoft\Microsoft SQL Server\";
             foreach (KeyValuePair<SqlMediaVersionEdition.Version, HashSet<string>> kvp in versionPathDictionary.Where(kvp => kvp.Key.Equals(version)))
             {
-                step1Directory = kvp.Value.First();
-                step2Directory = kvp.Value.Last();
+                versionKeyName = kvp.Value.First();
+                bootstrapSubFolder = kvp.Value.Last();
             }
-            string bootStrapDirectory = m_RegistryAdapter.CheckRegistryValue("HKEY_LOCAL_MACHINE", step0Directory + step1Directory + @"\Bootstrap", "BootstrapDir");
-            bootStrapDirectory = bootStrapDirectory + step2Directory;
+            string bootStrapDirectory = m_RegistryAdapter.CheckRegistryValue("HKEY_LOCAL_MACHINE", sqlServerKeyPath + versionKeyName + @"\Bootstrap", "BootstrapDir");
+            bootStrapDirectory = bootStrapDirectory + bootstrapSubFolder;
             setupFilePath = bootStrapDirectory + @"Setup.exe";
             if (!(m_IoAdapter.IsFileExist(setupFilePath)))
             {

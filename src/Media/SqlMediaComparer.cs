@@ -19,7 +19,7 @@ namespace Siemens.SQLStarter.Media
     /// </summary>
     public class SqlMediaComparer
     {
-        private const string UpgradeModeUnistallInstall = "UninstallInstall";
+        private const string UpgradeModeUninstallInstall = "UninstallInstall";
 
         private readonly ILogger m_Logger;
 
@@ -202,7 +202,7 @@ namespace Siemens.SQLStarter.Media
             ObservableCollection<InstallerAction> actionCollection = new ObservableCollection<InstallerAction>();
             if (edition != ComparisonResult.Lower && version == ComparisonResult.Greater)
             {
-                if (m_RegistryAdapter.IsReportingServriceInstalled(sqlConfigurationInventory.Inventory.InventoryData.InstanceName, sqlConfigurationInventory.Inventory.InventoryData.IsX86)
+                if (m_RegistryAdapter.IsReportingServiceInstalled(sqlConfigurationInventory.Inventory.InventoryData.InstanceName, sqlConfigurationInventory.Inventory.InventoryData.IsX86)
                     && sqlConfigurationInventory.Inventory.InventoryData.Version == SqlMediaVersionEdition.Version.Sql2017)
                 {
                     // There is no direct upgrade support for rs 2017 media from <2017 media version
@@ -258,11 +258,11 @@ namespace Siemens.SQLStarter.Media
             {
                 this.LogSqlMediaInventory(sqlConfigurationInventory);
                 this.CheckOSArchitecture(sqlConfigurationInventory);
-                string repair_required = m_RegistryAdapter.CheckRegistryValue(@"HKEY_LOCAL_MACHINE", @"SOFTWARE\Siemens\SQLServerData" + @"\Setup", "Repair_Required");
-                string instance_Name = m_RegistryAdapter.CheckRegistryValue(@"HKEY_LOCAL_MACHINE", @"SOFTWARE\Siemens\SQLServerData" + @"\Setup", "Instance_Name");
+                string repairRequired = m_RegistryAdapter.CheckRegistryValue(@"HKEY_LOCAL_MACHINE", @"SOFTWARE\Siemens\SQLServerData" + @"\Setup", "Repair_Required");
+                string setupInstanceName = m_RegistryAdapter.CheckRegistryValue(@"HKEY_LOCAL_MACHINE", @"SOFTWARE\Siemens\SQLServerData" + @"\Setup", "Instance_Name");
 
-                if (!string.IsNullOrEmpty(repair_required) && !string.IsNullOrEmpty(instance_Name)
-                    && repair_required.Equals("1") && instance_Name.Equals(sqlConfigurationInventory.Inventory.InventoryData.InstanceName, StringComparison.InvariantCultureIgnoreCase))
+                if (!string.IsNullOrEmpty(repairRequired) && !string.IsNullOrEmpty(setupInstanceName)
+                    && repairRequired.Equals("1") && setupInstanceName.Equals(sqlConfigurationInventory.Inventory.InventoryData.InstanceName, StringComparison.InvariantCultureIgnoreCase))
                 {
                     m_ActionCollection.Add(new InstallerAction(ActionType.Repair, sqlConfigurationInventory.Inventory.InventoryData.Version));
                     if (sqlConfigurationInventory.Inventory.InventoryData.Edition == SqlMediaVersionEdition.Edition.Standard)
@@ -339,7 +339,7 @@ namespace Siemens.SQLStarter.Media
                 {
                     if (upgradeDisable == 1 ||
                       (!string.IsNullOrEmpty(starterConfig.MediaInfo.SqlUpgradeMode) &&
-                      starterConfig.MediaInfo.SqlUpgradeMode.Equals(UpgradeModeUnistallInstall, StringComparison.InvariantCultureIgnoreCase)))
+                      starterConfig.MediaInfo.SqlUpgradeMode.Equals(UpgradeModeUninstallInstall, StringComparison.InvariantCultureIgnoreCase)))
                     {
                         actionCollection.Add(new InstallerAction(ActionType.Uninstall, systemInventory.Inventory.InventoryData.Version));
                         actionCollection.Add(new InstallerAction(ActionType.Install, sqlConfigurationInventory.Inventory.InventoryData.Version));

@@ -134,16 +134,16 @@ namespace Siemens.SQLStarter.System
             var retCode = ReturnCode.Success;
             // set Siemens keys in the native and the WOW64 registry view
             string regSiemensInstanceName = "SOFTWARE\\Siemens\\SQLServerData" + "\\" + instanceName;
-            string regSIEMENSInstanceName = "SOFTWARE\\Wow6432Node\\Siemens\\SQLServerData" + "\\" + instanceName;
+            string regSiemensWowInstanceName = "SOFTWARE\\Wow6432Node\\Siemens\\SQLServerData" + "\\" + instanceName;
             string edition = starterConfig.MediaInfo.SqlSvrType;
             edition = "SQL Server " + edition.Replace('_', ' ');
             m_RegistryAdapter.SetRegistryValue("HKEY_LOCAL_MACHINE", regSiemensInstanceName, "Instance Name", starterConfig.Options.SqlServerInstanceName);
             m_RegistryAdapter.SetRegistryValue("HKEY_LOCAL_MACHINE", regSiemensInstanceName, "Installation Type", starterConfig.MediaInfo.SqlSvrType);
             m_RegistryAdapter.SetRegistryValue("HKEY_LOCAL_MACHINE", regSiemensInstanceName, "Edition", edition);
 
-            m_RegistryAdapter.SetRegistryValue("HKEY_LOCAL_MACHINE", regSIEMENSInstanceName, "Instance Name", starterConfig.Options.SqlServerInstanceName);
-            m_RegistryAdapter.SetRegistryValue("HKEY_LOCAL_MACHINE", regSIEMENSInstanceName, "Installation Type", starterConfig.MediaInfo.SqlSvrType);
-            m_RegistryAdapter.SetRegistryValue("HKEY_LOCAL_MACHINE", regSIEMENSInstanceName, "Edition", edition);
+            m_RegistryAdapter.SetRegistryValue("HKEY_LOCAL_MACHINE", regSiemensWowInstanceName, "Instance Name", starterConfig.Options.SqlServerInstanceName);
+            m_RegistryAdapter.SetRegistryValue("HKEY_LOCAL_MACHINE", regSiemensWowInstanceName, "Installation Type", starterConfig.MediaInfo.SqlSvrType);
+            m_RegistryAdapter.SetRegistryValue("HKEY_LOCAL_MACHINE", regSiemensWowInstanceName, "Edition", edition);
 
             string rootInstance = starterConfig.Options.X86.Equals("\"true\"", StringComparison.InvariantCultureIgnoreCase) && m_EnvironmentAdapter.CheckIs64BitOs() ? "SOFTWARE\\Wow6432Node\\Microsoft\\Microsoft SQL Server\\" : "Software\\Microsoft\\Microsoft SQL Server\\";
             string version = string.Empty;
@@ -190,17 +190,17 @@ namespace Siemens.SQLStarter.System
                 }
             }
             
-            string version1 = m_RegistryAdapter.CheckRegistryValue("HKEY_LOCAL_MACHINE", regCheckIfInstance, "Version");
+            string sqlVersion = m_RegistryAdapter.CheckRegistryValue("HKEY_LOCAL_MACHINE", regCheckIfInstance, "Version");
             // EditionType is missing in SQL Server 2008 R2 installation.
             string editionType = m_RegistryAdapter.CheckRegistryValue("HKEY_LOCAL_MACHINE", regCheckIfInstance, "EditionType");
             string patchLevel = m_RegistryAdapter.CheckRegistryValue("HKEY_LOCAL_MACHINE", regCheckIfInstance, "PatchLevel");
             string sqlBinRoot = m_RegistryAdapter.CheckRegistryValue("HKEY_LOCAL_MACHINE", regCheckIfInstance, "SQLBinRoot");
             string sqlProgramDir = m_RegistryAdapter.CheckRegistryValue("HKEY_LOCAL_MACHINE", regCheckIfInstance, "SQLProgramDir");
 
-            if (!string.IsNullOrEmpty(version1))
+            if (!string.IsNullOrEmpty(sqlVersion))
             {
-                m_RegistryAdapter.SetRegistryValue("HKEY_LOCAL_MACHINE", regSiemensInstanceName, "Version", version1);
-                m_RegistryAdapter.SetRegistryValue("HKEY_LOCAL_MACHINE", regSIEMENSInstanceName, "Version", version1);
+                m_RegistryAdapter.SetRegistryValue("HKEY_LOCAL_MACHINE", regSiemensInstanceName, "Version", sqlVersion);
+                m_RegistryAdapter.SetRegistryValue("HKEY_LOCAL_MACHINE", regSiemensWowInstanceName, "Version", sqlVersion);
             }
             else
             {
@@ -210,7 +210,7 @@ namespace Siemens.SQLStarter.System
             if (!string.IsNullOrEmpty(editionType))
             {
                 m_RegistryAdapter.SetRegistryValue("HKEY_LOCAL_MACHINE", regSiemensInstanceName, "EditionType", editionType);
-                m_RegistryAdapter.SetRegistryValue("HKEY_LOCAL_MACHINE", regSIEMENSInstanceName, "EditionType", editionType);
+                m_RegistryAdapter.SetRegistryValue("HKEY_LOCAL_MACHINE", regSiemensWowInstanceName, "EditionType", editionType);
             }
             else
             {
@@ -220,7 +220,7 @@ namespace Siemens.SQLStarter.System
             if (!string.IsNullOrEmpty(patchLevel))
             {
                 m_RegistryAdapter.SetRegistryValue("HKEY_LOCAL_MACHINE", regSiemensInstanceName, "PatchLevel", patchLevel);
-                m_RegistryAdapter.SetRegistryValue("HKEY_LOCAL_MACHINE", regSIEMENSInstanceName, "PatchLevel", patchLevel);
+                m_RegistryAdapter.SetRegistryValue("HKEY_LOCAL_MACHINE", regSiemensWowInstanceName, "PatchLevel", patchLevel);
             }
             else
             {
@@ -230,7 +230,7 @@ namespace Siemens.SQLStarter.System
             if (!string.IsNullOrEmpty(sqlBinRoot))
             {
                 m_RegistryAdapter.SetRegistryValue("HKEY_LOCAL_MACHINE", regSiemensInstanceName, "SQLBinRoot", sqlBinRoot);
-                m_RegistryAdapter.SetRegistryValue("HKEY_LOCAL_MACHINE", regSIEMENSInstanceName, "SQLBinRoot", sqlBinRoot);
+                m_RegistryAdapter.SetRegistryValue("HKEY_LOCAL_MACHINE", regSiemensWowInstanceName, "SQLBinRoot", sqlBinRoot);
             }
             else
             {
@@ -240,7 +240,7 @@ namespace Siemens.SQLStarter.System
             if (!string.IsNullOrEmpty(sqlProgramDir))
             {
                 m_RegistryAdapter.SetRegistryValue("HKEY_LOCAL_MACHINE", regSiemensInstanceName, "SQLProgramDir", sqlProgramDir);
-                m_RegistryAdapter.SetRegistryValue("HKEY_LOCAL_MACHINE", regSIEMENSInstanceName, "SQLProgramDir", sqlProgramDir);
+                m_RegistryAdapter.SetRegistryValue("HKEY_LOCAL_MACHINE", regSiemensWowInstanceName, "SQLProgramDir", sqlProgramDir);
             }
             else
             {
@@ -250,20 +250,20 @@ namespace Siemens.SQLStarter.System
             // to indicate dynamic instanceName whether It's used or not
             // Value Yes or No
             m_RegistryAdapter.SetRegistryValue("HKEY_LOCAL_MACHINE", regSiemensInstanceName, "INFSERVER_INSTANCE (Dynamic Instance Name Used)", !string.IsNullOrEmpty(starterConfig.MediaInfo.UseOpFileInstance) && starterConfig.MediaInfo.UseOpFileInstance.Equals("1") ? "Yes" : "No");
-            m_RegistryAdapter.SetRegistryValue("HKEY_LOCAL_MACHINE", regSIEMENSInstanceName, "INFSERVER_INSTANCE (Dynamic Instance Name Used)", !string.IsNullOrEmpty(starterConfig.MediaInfo.UseOpFileInstance) && starterConfig.MediaInfo.UseOpFileInstance.Equals("1")? "Yes" : "No");
+            m_RegistryAdapter.SetRegistryValue("HKEY_LOCAL_MACHINE", regSiemensWowInstanceName, "INFSERVER_INSTANCE (Dynamic Instance Name Used)", !string.IsNullOrEmpty(starterConfig.MediaInfo.UseOpFileInstance) && starterConfig.MediaInfo.UseOpFileInstance.Equals("1")? "Yes" : "No");
             // ReportService path setting
             string sqlPath = m_RegistryAdapter.CheckRegistryValue("HKEY_LOCAL_MACHINE", regRsCheckIfInstance, "SQLPath");
             if (!string.IsNullOrEmpty(sqlPath))
             {
                 m_RegistryAdapter.SetRegistryValue("HKEY_LOCAL_MACHINE", regSiemensInstanceName, "SQLPath", sqlPath);
-                m_RegistryAdapter.SetRegistryValue("HKEY_LOCAL_MACHINE", regSIEMENSInstanceName, "SQLPath", sqlPath);
+                m_RegistryAdapter.SetRegistryValue("HKEY_LOCAL_MACHINE", regSiemensWowInstanceName, "SQLPath", sqlPath);
                 m_Logger.LogMessage(Log.LogTypes.MSG_INFORMATION, MethodBase.GetCurrentMethod().Name,
                     "Reporting Service is installed - SQLPath : " + sqlPath);
             }
             else
             {
                 m_RegistryAdapter.SetRegistryValue("HKEY_LOCAL_MACHINE", regSiemensInstanceName, "SQLPath", "");
-                m_RegistryAdapter.SetRegistryValue("HKEY_LOCAL_MACHINE", regSIEMENSInstanceName, "SQLPath", "");
+                m_RegistryAdapter.SetRegistryValue("HKEY_LOCAL_MACHINE", regSiemensWowInstanceName, "SQLPath", "");
 
                 m_Logger.LogMessage(Log.LogTypes.MSG_INFORMATION, MethodBase.GetCurrentMethod().Name, 
                     "Reporting Service not installed");

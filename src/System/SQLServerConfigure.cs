@@ -68,7 +68,7 @@ namespace Siemens.SQLStarter.System
 
         private Dictionary<string, string> m_InstanceVersionDictionary = new Dictionary<string, string>();
 
-        private Dictionary<string, string> m_VersionReqVersion = new Dictionary<string, string>
+        private Dictionary<string, string> m_RequiredVersions = new Dictionary<string, string>
         {
             { "Express_2014", "12.0.2000.80" },
             { "Standard_2014", "12.0.2000.80" },
@@ -204,9 +204,9 @@ namespace Siemens.SQLStarter.System
             }
         }
 
-        private OperationResult UpdateOperationResult(string errormesssage, int errorCodeSuccess, GlobalData.InstallationResult installationResult, GlobalData.RebootStatus rebootStatus, ReturnCode returnCodeStatus)
+        private OperationResult UpdateOperationResult(string errorMessage, int exitCode, GlobalData.InstallationResult installationResult, GlobalData.RebootStatus rebootStatus, ReturnCode returnCodeStatus)
         {
-            var operationRes = new OperationResult { ExitMessage = errormesssage, ExitCode = errorCodeSuccess, SetupSucceded = (int)installationResult, IsRebootRequired = (int)rebootStatus, ReturnCodeStatus = returnCodeStatus };
+            var operationRes = new OperationResult { ExitMessage = errorMessage, ExitCode = exitCode, SetupSucceded = (int)installationResult, IsRebootRequired = (int)rebootStatus, ReturnCodeStatus = returnCodeStatus };
             return operationRes;
         }
 
@@ -254,23 +254,23 @@ namespace Siemens.SQLStarter.System
             {
                 instanceName = instanceName.Substring(lastInstanceSeperator + 1);
                 m_Logger.LogMessage(Siemens.SQLStarter.Dependency.Logger.Log.LogTypes.MSG_INFORMATION, MethodInfo.GetCurrentMethod().Name, "Instance Name : " + instanceName);
-                string instaceVersion = null;
+                string installedVersion = null;
                 m_InstanceVersionDictionary = m_SystemInventory.GetVersions();
                 foreach (var instanceVersion in m_InstanceVersionDictionary.Where(instanceVersion => instanceVersion.Key.Equals(instanceName, StringComparison.InvariantCultureIgnoreCase)))
                 {
                     m_Logger.LogMessage(Siemens.SQLStarter.Dependency.Logger.Log.LogTypes.MSG_INFORMATION, MethodInfo.GetCurrentMethod().Name, "Instance Name : " + instanceVersion.Key + " Installed version : " + instanceVersion.Value);
-                    instaceVersion = instanceVersion.Value;
+                    installedVersion = instanceVersion.Value;
                 }
 
-                if (string.IsNullOrEmpty(instaceVersion))
+                if (string.IsNullOrEmpty(installedVersion))
                 {
                     return commandreturn;
                 }
 
                 string reqVersion = null;
-                foreach (var regVersion in m_VersionReqVersion.Where(requiredVersion => requiredVersion.Key.Equals(starterConfig.MediaInfo.SqlSvrType, StringComparison.InvariantCultureIgnoreCase)))
+                foreach (var requiredVersionEntry in m_RequiredVersions.Where(requiredVersion => requiredVersion.Key.Equals(starterConfig.MediaInfo.SqlSvrType, StringComparison.InvariantCultureIgnoreCase)))
                 {
-                    reqVersion = regVersion.Value;
+                    reqVersion = requiredVersionEntry.Value;
                 }
 
                 if (string.IsNullOrEmpty(reqVersion))
@@ -279,7 +279,7 @@ namespace Siemens.SQLStarter.System
                 }
 
                 m_Logger.LogMessage(Siemens.SQLStarter.Dependency.Logger.Log.LogTypes.MSG_INFORMATION, MethodInfo.GetCurrentMethod().Name, "Req version : " + reqVersion);
-                int result = this.CompareVersion(instaceVersion, reqVersion);
+                int result = this.CompareVersion(installedVersion, reqVersion);
                 if (result == EqualVersions || result == GreaterInstalledVersion)
                 {
                     if (string.IsNullOrEmpty(applPath) || string.IsNullOrEmpty(applParameter))
@@ -405,11 +405,11 @@ namespace Siemens.SQLStarter.System
             return operationResult;
         }
 
-        public int CompareVersion(string installedeVersion, string requiredVersion)
+        public int CompareVersion(string installedVersion, string requiredVersion)
         {
-            if (!string.IsNullOrEmpty(installedeVersion) && !string.IsNullOrEmpty(requiredVersion))
+            if (!string.IsNullOrEmpty(installedVersion) && !string.IsNullOrEmpty(requiredVersion))
             {
-                var splittedInstalledVersion = installedeVersion.Split('.');
+                var splittedInstalledVersion = installedVersion.Split('.');
                 var splittedReqVersion = requiredVersion.Split('.');
                 var integerInstalledVersion = Array.ConvertAll(splittedInstalledVersion, int.Parse);
                 var integerReqVersion = Array.ConvertAll(splittedReqVersion, int.Parse);

@@ -119,9 +119,9 @@ namespace Siemens.SQLStarter.Dependency.Logger
             return ret;
         }
 
-        public void Init(String logFilePath, String projectName, int OSMajotVersion, int loggingLevel)
+        public void Init(String logFilePath, String projectName, int osMajorVersion, int loggingLevel)
         {
-            m_OSMajorVersion = OSMajotVersion;
+            m_OSMajorVersion = osMajorVersion;
             LogFilePath = logFilePath;
             if (String.IsNullOrEmpty(logFilePath))
             {
@@ -419,7 +419,7 @@ namespace Siemens.SQLStarter.Dependency.Logger
                     derivedPath = splitedArgument[1];
                     if (!Path.IsPathRooted(derivedPath))
                     {
-                        derivedPath = GetAboslutePath(derivedPath);
+                        derivedPath = GetAbsolutePath(derivedPath);
                     }
                     break;
                 }
@@ -459,7 +459,7 @@ namespace Siemens.SQLStarter.Dependency.Logger
             }
         }
 
-        private string GetAboslutePath(string relativePath)
+        private string GetAbsolutePath(string relativePath)
         {
             try
             {
@@ -467,25 +467,25 @@ namespace Siemens.SQLStarter.Dependency.Logger
                 {
                     return relativePath;
                 }
-                int returningTimeCounter = 0;
+                int countOfUpperDirectory = 0;
                 while (!String.IsNullOrEmpty(relativePath))
                 {
                     if (relativePath.Substring(0, 2) == "..")
                     {
-                        returningTimeCounter++;
+                        countOfUpperDirectory++;
                         relativePath = relativePath.Substring(3, relativePath.Length - 3);
                         continue;
                     }
                     break;
                 }
                 int idx = Assembly.GetEntryAssembly().Location.LastIndexOf(Path.DirectorySeparatorChar);
-                string file_path = Assembly.GetEntryAssembly().Location.Substring(0, idx);
-                while (returningTimeCounter != 0 && file_path.Length > 3)
+                string filePath = Assembly.GetEntryAssembly().Location.Substring(0, idx);
+                while (countOfUpperDirectory != 0 && filePath.Length > 3)
                 {
-                    file_path = Directory.GetParent(file_path).FullName;
-                    returningTimeCounter--;
+                    filePath = Directory.GetParent(filePath).FullName;
+                    countOfUpperDirectory--;
                 }
-                return file_path + '\\' + relativePath;
+                return filePath + '\\' + relativePath;
             }
             catch (ArgumentOutOfRangeException outOfRangeEx)
             {

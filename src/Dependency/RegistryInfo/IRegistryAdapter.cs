@@ -54,6 +54,6 @@ namespace Siemens.SQLStarter.Dependency.RegistryInfo
         /// <param name="instanceName">instance name of the sql product installed</param>
         /// <param name="isX86">Registry to be verified</param>
         /// <returns>returns true if installed false otherwise</returns>
-        bool IsReportingServriceInstalled(string instanceName, bool isX86);
+        bool IsReportingServiceInstalled(string instanceName, bool isX86);
     }
 }

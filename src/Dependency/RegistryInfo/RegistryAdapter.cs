@@ -25,7 +25,7 @@ namespace Siemens.SQLStarter.Dependency.RegistryInfo
         public const string HKEYCURRENTUSER = @"HKEY_CURRENT_USER";
 
         //Creating Registory Dictionary
-        private readonly Dictionary<string, RegistryHive> m_RegKeyValueDictionary = new Dictionary<string, RegistryHive>
+        private readonly Dictionary<string, RegistryHive> m_RegistryHiveDictionary = new Dictionary<string, RegistryHive>
                                                                                        {
                                                                                            {
                                                                                                HKEYLOCALMACHINE,
@@ -133,7 +133,7 @@ namespace Siemens.SQLStarter.Dependency.RegistryInfo
                 return string.Empty;
             }
 
-            using (RegistryKey registryView = OpenRegisterySubKey(regSection, subKey))
+            using (RegistryKey registryView = OpenRegistrySubKey(regSection, subKey))
             {
                 //As, registery validation if Code 2 fails we should check for registy validation failure instead for Code 3.
                 //As we know SQLADAPTER class contians the code validation. 
@@ -177,7 +177,7 @@ namespace Siemens.SQLStarter.Dependency.RegistryInfo
                                                     : RegistryView.Registry32;
 
                     //Checking in Dictionary whether given rootreg exists.
-                    RegistryKey registryKey = RegistryKey.OpenBaseKey(m_RegKeyValueDictionary.TryGetValue(rootReg, out rootRegHive)
+                    RegistryKey registryKey = RegistryKey.OpenBaseKey(m_RegistryHiveDictionary.TryGetValue(rootReg, out rootRegHive)
                                                     ? rootRegHive
                                                     : RegistryHive.LocalMachine, registryView).CreateSubKey(subKey);
 
@@ -244,8 +244,8 @@ namespace Siemens.SQLStarter.Dependency.RegistryInfo
                                             : RegistryView.Registry32;
                 if (!string.IsNullOrEmpty(regKey))
                 {
-                    RegistryKey localMachieneKey = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, registryView);
-                    using (RegistryKey rootKey = localMachieneKey.OpenSubKey(regKey + @"Instance Names\SQL"))
+                    RegistryKey localMachineKey = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, registryView);
+                    using (RegistryKey rootKey = localMachineKey.OpenSubKey(regKey + @"Instance Names\SQL"))
                     {
                         return rootKey == null ? null : GetInternalInstanceName(rootKey);
                     }
@@ -474,14 +474,14 @@ namespace Siemens.SQLStarter.Dependency.RegistryInfo
         /// <summary>
         /// This method reads the children for the given registry key.
         /// </summary>
-        /// <param name="regsitryView">Registry key - HKLM</param>
+        /// <param name="registryKey">Registry key - HKLM</param>
         /// <param name="subKey">Registry Key Path</param>
         /// <returns>Registry key children</returns>
-        private RegistryKey OpenRegisterySubKey(RegistryKey regsitryView, string subKey)
+        private RegistryKey OpenRegistrySubKey(RegistryKey registryKey, string subKey)
         {
             try
             {
-                return regsitryView.OpenSubKey(subKey);
+                return registryKey.OpenSubKey(subKey);
             }
             catch (ObjectDisposedException ode)
             {
@@ -557,7 +557,7 @@ namespace Siemens.SQLStarter.Dependency.RegistryInfo
         /// <param name="instanceName"></param>
         /// <param name="isX86"></param>
         /// <returns></returns>
-        public bool IsReportingServriceInstalled(string instanceName, bool isX86)
+        public bool IsReportingServiceInstalled(string instanceName, bool isX86)
         {
             try
             {
@@ -569,8 +569,8 @@ namespace Siemens.SQLStarter.Dependency.RegistryInfo
 
                     string sqlServerString = isX86 ? @"SOFTWARE\Wow6432Node\Microsoft\Microsoft SQL Server\" :
                                                 @"Software\Microsoft\Microsoft SQL Server\";
-                    RegistryKey localMachieneKey = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, registryView);
-                    RegistryKey rootKey = localMachieneKey.OpenSubKey(sqlServerString + @"Instance Names\RS");
+                    RegistryKey localMachineKey = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, registryView);
+                    RegistryKey rootKey = localMachineKey.OpenSubKey(sqlServerString + @"Instance Names\RS");
                     if (rootKey == null)
                         return false;
                     foreach (string valueName in rootKey.GetValueNames())
