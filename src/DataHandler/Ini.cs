@@ -249,9 +249,7 @@ namespace Siemens.SQLStarter.DataHandler
             }
 
             m_IniFileHandler.LoadIniFile(starterFile);
-            string paramValue = string.Empty;
-            paramValue = m_IniFileHandler.GetParameterValue(sectionName, parameterName);
-            return paramValue.ToString();
+            return m_IniFileHandler.GetParameterValue(sectionName, parameterName);
         }
 
 

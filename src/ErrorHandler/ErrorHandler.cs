@@ -127,7 +127,7 @@ namespace Siemens.SQLStarter.ErrorHandler
         private string ReplaceErrorText(string message, string summaryTxtPath)
         {
             string summaryErrorText = m_FileIoManager.ReadTextFile(message, summaryTxtPath);
-            if (!string.IsNullOrEmpty("  ") && !string.IsNullOrEmpty(summaryErrorText))
+            if (!string.IsNullOrEmpty(summaryErrorText))
             {
                 string stringValue = summaryErrorText.Replace("  ", string.Empty);
                 m_Logger.LogMessage(Siemens.SQLStarter.Dependency.Logger.Log.LogTypes.MSG_INFORMATION,

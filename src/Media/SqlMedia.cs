@@ -74,7 +74,6 @@ namespace Siemens.SQLStarter.Media
             m_SystemInventory = systemInventory;
             m_Logger = log;
             m_Ini = ini;
-            m_ProcessAdapter = processManager;
             m_IoAdapter = fileIoAdapter;
             m_EnvironmentVariable = environmentVariable;
         }

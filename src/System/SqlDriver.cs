@@ -228,7 +228,7 @@ namespace Siemens.SQLStarter.System
 
         public bool CheckSQLConfiguration()
         {
-            return (int)m_Initializer.SQLCallType == (int)ActionType.Configure;
+            return m_Initializer.SQLCallType == (int)ActionType.Configure;
         }
 
         public ReturnCode SQLConfiguration()

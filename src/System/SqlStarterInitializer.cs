@@ -13,7 +13,6 @@ namespace Siemens.SQLStarter.System
     using Siemens.SQLStarter.Dependency.ProcessInfo;
     using Siemens.SQLStarter.Diagnostics;
     using Siemens.SQLStarter.ExceptionHandler;
-    using Siemens.SQLStarter.InstallState;
 
     /// <summary>
     /// Initialize all the class to execute the main program
@@ -1033,7 +1032,6 @@ namespace Siemens.SQLStarter.System
         /// <returns>the ReturnCode</returns>
         public ReturnCode ValidateParameters(StarterConfig starterConfig)
         {
-            OperationResult validateResult = new OperationResult();
             try
             {
                 if (string.IsNullOrEmpty(starterConfig.MediaInfo.SqlSvrType))

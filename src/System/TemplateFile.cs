@@ -111,7 +111,7 @@ namespace Siemens.SQLStarter.System
         {
             try
             {
-                string userAccountforInstallation = "\"" + WindowsIdentity.GetCurrent().Name.ToString() + "\"";
+                string userAccountforInstallation = "\"" + WindowsIdentity.GetCurrent().Name + "\"";
                 string localSystemAccountName = this.m_EnvironmentVariable.GetLocalSystemAccountName();
                 if (!this.m_FileIoAdapter.IsFileExist(initializer.TempControlFile))
                 {

@@ -363,7 +363,7 @@ namespace Siemens.SQLStarter.Dependency.Logger
             string ret = string.Empty;
             string dateString = string.Empty;
             DateTime currentDateNTime = DateTime.Now;
-            dateString = currentDateNTime.ToLongDateString().ToString(CultureInfo.InvariantCulture);
+            dateString = currentDateNTime.ToLongDateString();
             ret += "==========                       " + fileAccessType + " : " + dateString + "                       ========== ";
             return ret;
         }
