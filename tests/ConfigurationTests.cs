@@ -63,7 +63,7 @@ namespace Siemens.SQLStarter.Tests
 
             Assert.Equal(ReturnCode.Success, returnCode);
             Assert.Equal(" /HIDECONSOLE /qs", initializer.InstallationMode);
-            Assert.Equal(controlFile, initializer.SqLStarterIni);
+            Assert.Equal(controlFile, initializer.SqlStarterIni);
             Assert.Equal(opFile, initializer.OpFile);
             Assert.True(initializer.RepairMode);
             Assert.Equal(1002, initializer.SQLCallType);

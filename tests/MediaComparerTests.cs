@@ -71,8 +71,8 @@ namespace Siemens.SQLStarter.Tests
         {
             var refusal = Assert.Throws<SqlInstallationException>(() => Compare(installed, wanted, ""));
 
-            Assert.StartsWith(message, refusal.OperationresultState.ExitMessage);
-            Assert.Equal(1, refusal.OperationresultState.SetupSucceded);
+            Assert.StartsWith(message, refusal.OperationResultState.ExitMessage);
+            Assert.Equal(1, refusal.OperationResultState.SetupSucceded);
         }
     }
 }

@@ -26,7 +26,7 @@ namespace Siemens.SQLStarter.ExceptionHandler
         /// Expsoing Operationresult class to consumer class to get it at the 
         /// time we work with exception
         /// </summary>
-        public Siemens.SQLStarter.InstallState.OperationResult OperationresultState
+        public Siemens.SQLStarter.InstallState.OperationResult OperationResultState
         {
             get { return m_OperationResult; }
         }

@@ -319,7 +319,7 @@ namespace Siemens.SQLStarter.Media
             }
             catch (SqlInstallationException e)
             {
-                m_Logger.LogMessage(Log.LogTypes.MSG_ERROR, MethodBase.GetCurrentMethod().Name, e.OperationresultState.ExitMessage);
+                m_Logger.LogMessage(Log.LogTypes.MSG_ERROR, MethodBase.GetCurrentMethod().Name, e.OperationResultState.ExitMessage);
                 throw;
             }
         }
@@ -363,7 +363,7 @@ namespace Siemens.SQLStarter.Media
             }
             catch (SqlInstallationException e)
             {
-                m_Logger.LogMessage(Log.LogTypes.MSG_ERROR, MethodBase.GetCurrentMethod().Name, e.OperationresultState.ExitMessage);
+                m_Logger.LogMessage(Log.LogTypes.MSG_ERROR, MethodBase.GetCurrentMethod().Name, e.OperationResultState.ExitMessage);
                 throw;
             }
         }

@@ -212,7 +212,7 @@ namespace Siemens.SQLStarter.System
         public ReturnCode ReadConfigurationFile()
         {
             m_Logger.LogMessage(Log.LogTypes.MSG_INFORMATION, MethodBase.GetCurrentMethod().Name, "---Reading configuration file---");
-            return m_StarterConfig.LoadParametersFromSection(m_Initializer.SqLStarterIni);
+            return m_StarterConfig.LoadParametersFromSection(m_Initializer.SqlStarterIni);
         }
 
         public ReturnCode ValidateConfigParameters()
@@ -333,8 +333,8 @@ namespace Siemens.SQLStarter.System
             }
             catch (SqlInstallationException sqlInstallationException)
             {
-                m_Logger.LogMessage(Log.LogTypes.MSG_ERROR, MethodBase.GetCurrentMethod().Name, sqlInstallationException.OperationresultState.ExitMessage);
-                returnCode = m_QuitSqlStarter.QuitStarter(sqlInstallationException.OperationresultState, m_StarterConfig, m_Initializer);
+                m_Logger.LogMessage(Log.LogTypes.MSG_ERROR, MethodBase.GetCurrentMethod().Name, sqlInstallationException.OperationResultState.ExitMessage);
+                returnCode = m_QuitSqlStarter.QuitStarter(sqlInstallationException.OperationResultState, m_StarterConfig, m_Initializer);
                 returnCode = ReturnCode.Fatal;
             }
         

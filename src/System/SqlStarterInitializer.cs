@@ -127,7 +127,7 @@ namespace Siemens.SQLStarter.System
         /// <summary>
         /// Contains the SQLStarter.ini Path
         /// </summary>
-        private string m_SqLStarterIni;
+        private string m_SqlStarterIni;
 
         /// <summary>
         /// To hold the SQL Server Installation Mode.
@@ -137,7 +137,7 @@ namespace Siemens.SQLStarter.System
         /// <summary>
         /// To hold the SQL Server OP File Mode.
         /// </summary>
-        private string m_OPFILE;
+        private string m_OpFile;
 
         /// <summary>
         /// Flags the SQLCallType
@@ -254,18 +254,18 @@ namespace Siemens.SQLStarter.System
         #region Public Properties
 
         /// <summary>
-        /// Gets or sets SqLStarterIni Path. 
+        /// Gets or sets SqlStarterIni Path. 
         /// </summary>
-        public string SqLStarterIni
+        public string SqlStarterIni
         {
             get
             {
-                return this.m_SqLStarterIni;
+                return this.m_SqlStarterIni;
             }
 
             set
             {
-                this.m_SqLStarterIni = value;
+                this.m_SqlStarterIni = value;
             }
         }
 
@@ -292,12 +292,12 @@ namespace Siemens.SQLStarter.System
         {
             get
             {
-                return this.m_OPFILE;
+                return this.m_OpFile;
             }
 
             set
             {
-                this.m_OPFILE = value;
+                this.m_OpFile = value;
             }
         }
 
@@ -736,12 +736,12 @@ namespace Siemens.SQLStarter.System
                         return ReturnCode.Fatal;
                     }
 
-                    this.m_OPFILE = argumentArray[1];
+                    this.m_OpFile = argumentArray[1];
 
                     this.m_Logger.LogMessage(
                         Log.LogTypes.MSG_INFORMATION,
                         MethodBase.GetCurrentMethod().Name,
-                        !this.m_FileIoAdapter.IsFileExist(this.m_OPFILE) ? "*** OP File MISSING ***" : "OP File path :   " + this.m_OPFILE);
+                        !this.m_FileIoAdapter.IsFileExist(this.m_OpFile) ? "*** OP File MISSING ***" : "OP File path :   " + this.m_OpFile);
                 }
                 else if (commandLineArgumentMode.Equals(ArgQn))
                 {
@@ -794,7 +794,7 @@ namespace Siemens.SQLStarter.System
             {
                 string[] argumentArray = commandLineArgumentMode.Split('=');
 
-                this.m_SqLStarterIni = argumentArray[1];
+                this.m_SqlStarterIni = argumentArray[1];
 
                 if (!argumentArray[0].Equals(ArgControlFile, StringComparison.InvariantCultureIgnoreCase))
                 {
@@ -803,24 +803,24 @@ namespace Siemens.SQLStarter.System
                     return ReturnCode.Fatal;
                 }
 
-                if (!this.m_FileIoAdapter.IsFilePathRooted(this.m_SqLStarterIni))
+                if (!this.m_FileIoAdapter.IsFilePathRooted(this.m_SqlStarterIni))
                 {
-                    this.m_SqLStarterIni = this.GetAbsolutePath(this.m_SqLStarterIni);
+                    this.m_SqlStarterIni = this.GetAbsolutePath(this.m_SqlStarterIni);
                 }
 
-                if (string.IsNullOrEmpty(this.m_SqLStarterIni) || !this.m_FileIoAdapter.IsFileExist(this.m_SqLStarterIni))
+                if (string.IsNullOrEmpty(this.m_SqlStarterIni) || !this.m_FileIoAdapter.IsFileExist(this.m_SqlStarterIni))
                 {
                     int index = Assembly.GetEntryAssembly().Location.LastIndexOf(global::System.IO.Path.DirectorySeparatorChar);
 
-                    this.m_SqLStarterIni = Assembly.GetEntryAssembly().Location.Substring(0, index)
+                    this.m_SqlStarterIni = Assembly.GetEntryAssembly().Location.Substring(0, index)
                                             + SqlStarterIniFile;
                 }
                 else
                 {
-                    this.m_Logger.LogMessage(Log.LogTypes.MSG_INFORMATION, MethodBase.GetCurrentMethod().Name, "Control File path :   " + this.m_SqLStarterIni);
+                    this.m_Logger.LogMessage(Log.LogTypes.MSG_INFORMATION, MethodBase.GetCurrentMethod().Name, "Control File path :   " + this.m_SqlStarterIni);
                 }
 
-                if (!this.m_FileIoAdapter.IsFileExist(this.m_SqLStarterIni))
+                if (!this.m_FileIoAdapter.IsFileExist(this.m_SqlStarterIni))
                 {
                     this.m_Logger.LogMessage(Log.LogTypes.MSG_ERROR, MethodBase.GetCurrentMethod().Name, "Starter.ini not found");
                     return ReturnCode.Fatal;
