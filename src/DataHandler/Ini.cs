@@ -108,7 +108,7 @@ namespace Siemens.SQLStarter.DataHandler
             {
                 m_Logger.LogMessage(Log.LogTypes.MSG_INFORMATION, MethodBase.GetCurrentMethod().Name,
                                     "Failed to read Section Parameters - " + ExceptionInfo.GetFormattedExceptionMessage(memberAccessException));
-                return null; ;
+                return null;
             }
         }
 
