@@ -190,17 +190,17 @@ namespace Siemens.SQLStarter.System
             {
                 m_Logger.LogMessage(Siemens.SQLStarter.Dependency.Logger.Log.LogTypes.MSG_INFORMATION, MethodInfo.GetCurrentMethod().Name, "Couldn't start service" + ex.Message);
             }
-            catch (InvalidOperationException ex1)
+            catch (InvalidOperationException ex)
             {
-                m_Logger.LogMessage(Siemens.SQLStarter.Dependency.Logger.Log.LogTypes.MSG_INFORMATION, MethodInfo.GetCurrentMethod().Name, "Couldn't start service" + ex1.Message);
+                m_Logger.LogMessage(Siemens.SQLStarter.Dependency.Logger.Log.LogTypes.MSG_INFORMATION, MethodInfo.GetCurrentMethod().Name, "Couldn't start service" + ex.Message);
             }
-            catch (OverflowException ex2)
+            catch (OverflowException ex)
             {
-                m_Logger.LogMessage(Siemens.SQLStarter.Dependency.Logger.Log.LogTypes.MSG_INFORMATION, MethodInfo.GetCurrentMethod().Name, "Couldn't start service" + ex2.Message);
+                m_Logger.LogMessage(Siemens.SQLStarter.Dependency.Logger.Log.LogTypes.MSG_INFORMATION, MethodInfo.GetCurrentMethod().Name, "Couldn't start service" + ex.Message);
             }
-            catch (global::System.ServiceProcess.TimeoutException ex3)
+            catch (global::System.ServiceProcess.TimeoutException ex)
             {
-                m_Logger.LogMessage(Siemens.SQLStarter.Dependency.Logger.Log.LogTypes.MSG_INFORMATION, MethodInfo.GetCurrentMethod().Name, "Couldn't start service" + ex3.Message);
+                m_Logger.LogMessage(Siemens.SQLStarter.Dependency.Logger.Log.LogTypes.MSG_INFORMATION, MethodInfo.GetCurrentMethod().Name, "Couldn't start service" + ex.Message);
             }
         }
 

@@ -356,8 +356,8 @@ namespace Siemens.SQLStarter.Dependency.RegistryInfo
                 RegistryView registryView = Environment.Is64BitOperatingSystem
                                             ? RegistryView.Registry64
                                             : RegistryView.Registry32;
-                RegistryKey regKeyLmKey64 = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, registryView);
-                RegistryKey regKeyLmKey = regKeyLmKey64.OpenSubKey(regKey, false);
+                RegistryKey localMachineKey = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, registryView);
+                RegistryKey regKeyLmKey = localMachineKey.OpenSubKey(regKey, false);
                 if (regKeyLmKey == null)
                 {
                     return false;
