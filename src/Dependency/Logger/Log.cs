@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Globalization;
 using Siemens.SQLStarter.Diagnostics;
 using Siemens.SQLStarter.ExceptionHandler;
 using System.Collections.Generic;
