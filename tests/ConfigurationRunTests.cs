@@ -42,6 +42,11 @@ namespace Siemens.SQLStarter.Tests
             Assert.Equal(0, run.Start(StarterRun.ControlFile("Express_2014", setup) + "[Configuration]\r\nMaxCount=1\r\nAppl1=sqlcmd.exe\r\nParam1=-S [COMPUTERNAME]\\SIMATIC -E -v DB=master -i [WindowsFolder]script.sql\r\n", "TYPE=configuration"));
             Assert.Contains("ERRORMESSAGE=Sqlcmd: Success.", run.OpFile);
 
+            Assert.Equal(0, run.Start(StarterRun.ControlFile("Express_2014", setup) + "[Configuration]\r\nMaxCount=1\r\nAppl1=/bin/true\r\nParam1=-\r\n", "TYPE=configuration"));
+            Assert.Contains("ERRORMESSAGE=Configuring database successful.", run.OpFile);
+            Assert.Equal(255, run.Start(StarterRun.ControlFile("Express_2014", setup) + "[Configuration]\r\nMaxCount=1\r\nAppl1=/bin/false\r\nParam1=-\r\n", "TYPE=configuration"));
+            Assert.Contains("ERRORNUMBER=1", run.OpFile);
+
             Assert.Equal(255, run.Start(StarterRun.ControlFile("Express_2014", setup), "TYPE=configuration"));
             Assert.Contains("ERRORMESSAGE=Configration section is not found starter.ini", run.OpFile);
         }

@@ -23,7 +23,7 @@ namespace Siemens.SQLStarter.Tests
             var controlFile = Path.Combine(StarterRun.NewUpperCaseFolder(), "CONTROL.INI");
             File.WriteAllText(controlFile, "[SetupRequests]\r\nType=Express_2014\r\nSetupFile=Media\\setup.exe\r\nSp_Ver=2\r\n" +
                 "[OPTIONS]\r\nInstanceName=SIMATIC\r\nFeatures=SQLENGINE,RS\r\n" +
-                "[Configuration]\r\nMaxCount=2\r\nAppl1=sqlcmd.exe\r\nParam1=-S [COMPUTERNAME]\\SIMATIC -i a.sql\r\nAppl2=sc.exe\r\nParam2=start MSSQL$SIMATIC\r\n");
+                "[Configuration]\r\nMaxCount=2\r\nAppl=old.exe\r\nAppl1=sqlcmd.exe\r\nParam1=-S [COMPUTERNAME]\\SIMATIC -i a.sql\r\nAppl2=sc.exe\r\nParam2=start MSSQL$SIMATIC\r\n");
             var logger = new Log();
             var iniFileHandler = new IniFileReaderWriter(logger);
             var ini = new Ini(logger, new FileIOAdapter(logger, iniFileHandler), iniFileHandler);

@@ -34,6 +34,7 @@ namespace Siemens.SQLStarter.Tests
                 dataSet.GetVersionUpgradeCommand(" /q", "\"NT AUTHORITY\\SYSTEM\"", Config()));
             Assert.Null(dataSet.GetInstallCommand(" /q", null));
             Assert.Null(dataSet.GetServicePackUpdateCommand("", " /q"));
+            Assert.Null(dataSet.GetVersionUpgradeCommand(" /q", "\"NT AUTHORITY\\SYSTEM\"", null));
         }
 
         [Fact]

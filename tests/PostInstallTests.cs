@@ -76,7 +76,7 @@ namespace Siemens.SQLStarter.Tests
             var result = PostInstall(SystemInventoryTests.Register("MSSQL12.", "Express Edition", "12.0.2000.8", "0"), 9);
 
             Assert.Equal(ReturnCode.Fatal, result.Item1);
-            Assert.Equal("Exit message:The media is damaged.", result.Item2);
+            Assert.Equal("The media is damaged.", result.Item2);
         }
 
         [Fact]

@@ -48,7 +48,9 @@ namespace Siemens.SQLStarter.Tests
             var wow = Register("MSSQL12.", "Express Edition", "12.0.2000.8", "0", true);
             var unknown = Register("MSSQL12.", "Developer Edition", "12.0.2000.8", "0");
 
-            var inventories = Inventory().GetInventory(true).Select(i => i.InventoryData).ToList();
+            var inventory = Inventory();
+            inventory.GetInventory(false);
+            var inventories = inventory.GetInventory(true).Select(i => i.InventoryData).ToList();
 
             var nativeData = inventories.Single(i => i.InstanceName == native);
             Assert.Equal(SqlMediaVersionEdition.Version.Sql2016, nativeData.Version);

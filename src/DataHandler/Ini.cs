@@ -67,7 +67,7 @@ namespace Siemens.SQLStarter.DataHandler
                         {
                             var val = p.Value;
                             sectionDictionary.Remove(p.Key);
-                            sectionDictionary.Add(p.Key.Substring(0, p.Key.Length - index.Length), val);
+                            sectionDictionary[p.Key.Substring(0, p.Key.Length - index.Length)] = val;
                         }
                     }
                 }
@@ -288,7 +288,7 @@ namespace Siemens.SQLStarter.DataHandler
                                                           : null
                               where parameterName.Equals(customDisplayName, StringComparison.InvariantCultureIgnoreCase)
                               select m_IniFileHandler.AddParameter(sectionName, customDisplayName.ToUpperInvariant(), parameterValue)).
-                    FirstOrDefault();
+                    DefaultIfEmpty(-1).First();
                 m_IniFileHandler.SaveParameters();
                 return result;
             }

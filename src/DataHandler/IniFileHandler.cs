@@ -72,7 +72,7 @@ namespace Siemens.SQLStarter.DataHandler
                   {
                       m_Logger.LogMessage(LogTypes.MSG_ERROR, MethodBase.GetCurrentMethod().Name, "IniFile Exception - Deserilaizing of Section Parameters Failed - " + ExceptionInfo.GetFormattedExceptionMessage(e));
                   }
-                return (T)section;
+                return section is T ? (T)section : default(T);
             }
       }
   }

@@ -105,7 +105,7 @@ namespace Siemens.SQLStarter.ErrorHandler
                     summaryErrorText = ReplaceErrorText("Exit message:", summaryTxtPath);
                     if (!string.IsNullOrEmpty(summaryErrorText))
                     {
-                        summaryErrorText = summaryErrorText.Replace("Exit message :", string.Empty);
+                        summaryErrorText = summaryErrorText.Replace("Exit message:", string.Empty);
                         summaryErrorText = summaryErrorText.Trim();
                     }
                     return summaryErrorText;

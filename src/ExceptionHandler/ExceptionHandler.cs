@@ -9,7 +9,7 @@ namespace Siemens.SQLStarter.ExceptionHandler
             string formattedExceptionMessage = string.Empty;
             if (ex != null)
             {
-                formattedExceptionMessage = ex.StackTrace;
+                formattedExceptionMessage = ex.Message + Environment.NewLine + ex.StackTrace;
             }
             else
             {

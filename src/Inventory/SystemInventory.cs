@@ -107,6 +107,7 @@ namespace Siemens.SQLStarter.Inventory
         public List<IInventory> GetInventory(bool logValues)
         {
             bool is32BitInstance = true;
+            m_ListSystemInventories.Clear();
 
             // Getting sql instances (32 bit OS)
             if (!m_EnvironmentVariable.CheckIs64BitOs())

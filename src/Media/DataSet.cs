@@ -93,7 +93,7 @@ namespace Siemens.SQLStarter.Media
 
         public virtual string GetVersionUpgradeCommand(string installationMode, string localSysName, StarterConfig starterConfig)
         {
-            if (string.IsNullOrEmpty(installationMode) && string.IsNullOrEmpty(localSysName) && starterConfig == null)
+            if (string.IsNullOrEmpty(installationMode) || string.IsNullOrEmpty(localSysName) || starterConfig == null)
                 return null;
 
             return installationMode + ActionUpgrade + IsSvcAccount + localSysName + InstanceName + starterConfig.Options.SqlServerInstanceName 

@@ -8,7 +8,7 @@ namespace Siemens.SQLStarter.Media
 
         public override string GetVersionUpgradeCommand(string installationMode, string localSysName, StarterConfig starterConfig)
         {
-            if (string.IsNullOrEmpty(installationMode) && string.IsNullOrEmpty(localSysName) && starterConfig == null)
+            if (string.IsNullOrEmpty(installationMode) || string.IsNullOrEmpty(localSysName) || starterConfig == null)
                 return null;
 
             return

@@ -167,6 +167,7 @@ namespace Siemens.SQLStarter.Media
         private string GetLogicalDrivesList()
         {
             var drives = m_FileAdapter.GetLogicalDrives();
+            DriveList = null;
 
             foreach (var drive in drives)
             {
@@ -214,14 +215,17 @@ namespace Siemens.SQLStarter.Media
             try
             {
                 // Fetching the Display card type
-                var mosDisplays = new ManagementObjectSearcher("SELECT * FROM Win32_DisplayConfiguration");
-                foreach (var displayCardType in from mo in mosDisplays.Get().Cast<ManagementObject>()
-                                                from property in mo.Properties.Cast<PropertyData>()
-                                                where property.Name == "Description"
-                                                select property.Value.ToString())
+                using (var mosDisplays = new ManagementObjectSearcher("SELECT * FROM Win32_DisplayConfiguration"))
+                using (var displays = mosDisplays.Get())
                 {
-                    m_Logger.LogMessage(Log.LogTypes.MSG_INFORMATION, MethodBase.GetCurrentMethod().Name,
-                        "VideoAdapterType :   " + displayCardType);
+                    foreach (var displayCardType in from mo in displays.Cast<ManagementObject>()
+                                                    from property in mo.Properties.Cast<PropertyData>()
+                                                    where property.Name == "Description"
+                                                    select property.Value.ToString())
+                    {
+                        m_Logger.LogMessage(Log.LogTypes.MSG_INFORMATION, MethodBase.GetCurrentMethod().Name,
+                            "VideoAdapterType :   " + displayCardType);
+                    }
                 }
 
                 // getting the screen resolution
@@ -250,14 +254,17 @@ namespace Siemens.SQLStarter.Media
             // fetching the processorInfo
             try
             {
-                var mosProcessor = new ManagementObjectSearcher("SELECT * FROM Win32_Processor");
-                foreach (var moProcessor in from ManagementObject moProcessor in mosProcessor.Get()
-                                            where moProcessor["name"] != null
-                                            select moProcessor)
+                using (var mosProcessor = new ManagementObjectSearcher("SELECT * FROM Win32_Processor"))
+                using (var processors = mosProcessor.Get())
                 {
-                    m_Logger.LogMessage(Log.LogTypes.MSG_INFORMATION, MethodBase.GetCurrentMethod().Name,
-                        "Processor Name   :   " + moProcessor["name"]);
-                    return true;
+                    foreach (var moProcessor in from ManagementObject moProcessor in processors
+                                                where moProcessor["name"] != null
+                                                select moProcessor)
+                    {
+                        m_Logger.LogMessage(Log.LogTypes.MSG_INFORMATION, MethodBase.GetCurrentMethod().Name,
+                            "Processor Name   :   " + moProcessor["name"]);
+                        return true;
+                    }
                 }
                 return false;
             }

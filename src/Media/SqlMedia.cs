@@ -374,6 +374,7 @@ namespace Siemens.SQLStarter.Media
 
         private void CreateVersionPathDictionary()
         {
+            versionPathDictionary.Clear();
             versionPathDictionary.Add(SqlMediaVersionEdition.Version.Sql2005, new HashSet<string> { "90", "" });
             versionPathDictionary.Add(SqlMediaVersionEdition.Version.Sql2008, new HashSet<string> { "100", @"SQLServer2008\" });
             versionPathDictionary.Add(SqlMediaVersionEdition.Version.Sql2008R2, new HashSet<string> { "100", @"SQLServer2008R2\" });

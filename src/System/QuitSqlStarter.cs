@@ -100,7 +100,7 @@ namespace Siemens.SQLStarter.System
 
             string oldDynamicInstanceName = m_RegistryAdapter.CheckRegistryValue("HKEY_LOCAL_MACHINE", "SOFTWARE\\Wow6432Node\\Siemens\\SQLServerData" + "\\DynamicInstance_ISPH", "Instance Name");
 
-            if (!string.IsNullOrEmpty(oldDynamicInstanceName) && string.Equals(oldInstanceName, sqlServerInstanceName, StringComparison.InvariantCultureIgnoreCase))
+            if (!string.IsNullOrEmpty(oldDynamicInstanceName) && string.Equals(oldDynamicInstanceName, sqlServerInstanceName, StringComparison.InvariantCultureIgnoreCase))
             {
                 m_RegistryAdapter.DeleteRegistrySubTree("SOFTWARE\\Wow6432Node\\Siemens\\SQLServerData", "DynamicInstance_ISPH");
             }

@@ -144,7 +144,7 @@ namespace Siemens.SQLStarter.System
                 {
                     if (!string.IsNullOrEmpty(appParameter))
                     {
-                        m_SQLProcessAdapter.ExecuteCommandLine("\"" + appName + "\"", appParameter);
+                        commandReturn = m_SQLProcessAdapter.ExecuteCommandLine("\"" + appName + "\"", appParameter);
                     }
 
                     m_Logger.LogMessage(Siemens.SQLStarter.Dependency.Logger.Log.LogTypes.MSG_INFORMATION, MethodInfo.GetCurrentMethod().Name, appName + " success");
@@ -157,7 +157,7 @@ namespace Siemens.SQLStarter.System
 
             if (commandReturn != 0)
             {
-                return this.UpdateOperationResult(FailedDatabaseConfiguration, 0, GlobalData.InstallationResult.SetupFailed, GlobalData.RebootStatus.RebootNotRequired, ReturnCode.Fatal);
+                return this.UpdateOperationResult(FailedDatabaseConfiguration, commandReturn, GlobalData.InstallationResult.SetupFailed, GlobalData.RebootStatus.RebootNotRequired, ReturnCode.Fatal);
             }
 
             if (!string.IsNullOrEmpty(m_RegistryAdapter.CheckRegistryValue("HKEY_LOCAL_MACHINE", RegistrySessionManager, "PendingFileRenameOperations")) && !string.IsNullOrEmpty(starterConfig.MediaInfo.CheckPfro))
@@ -201,6 +201,10 @@ namespace Siemens.SQLStarter.System
             catch (global::System.ServiceProcess.TimeoutException ex)
             {
                 m_Logger.LogMessage(Siemens.SQLStarter.Dependency.Logger.Log.LogTypes.MSG_INFORMATION, MethodInfo.GetCurrentMethod().Name, "Couldn't start service" + ex.Message);
+            }
+            finally
+            {
+                service.Close();
             }
         }
 

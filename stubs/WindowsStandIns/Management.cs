@@ -10,7 +10,7 @@ using System.Linq;
 namespace System.Management
 {
     /// <summary>Runs a WQL "SELECT * FROM class" query.</summary>
-    public class ManagementObjectSearcher
+    public class ManagementObjectSearcher : IDisposable
     {
         private readonly string m_ClassName;
 
@@ -25,6 +25,11 @@ namespace System.Management
             if (m_ClassName.Equals("Win32_Processor", StringComparison.OrdinalIgnoreCase))
                 objects.Add(new ManagementObject(new PropertyData("Name", ReadProcessorName())));
             return new ManagementObjectCollection(objects);
+        }
+
+        /// <summary>Nothing to release: no WMI connection is opened.</summary>
+        public void Dispose()
+        {
         }
 
         private static string ReadProcessorName()
@@ -46,7 +51,7 @@ namespace System.Management
     }
 
     /// <summary>The objects a query found.</summary>
-    public class ManagementObjectCollection : IEnumerable
+    public class ManagementObjectCollection : IEnumerable, IDisposable
     {
         private readonly List<ManagementObject> m_Objects;
 
@@ -58,6 +63,11 @@ namespace System.Management
         public IEnumerator GetEnumerator()
         {
             return m_Objects.GetEnumerator();
+        }
+
+        /// <summary>Nothing to release: the objects are plain values.</summary>
+        public void Dispose()
+        {
         }
     }
 

@@ -43,5 +43,10 @@ namespace System.ServiceProcess
             if (m_Status != desiredStatus)
                 throw new TimeoutException("Time out has expired and the operation has not been completed.");
         }
+
+        /// <summary>Nothing to release: no service manager handle is opened.</summary>
+        public void Close()
+        {
+        }
     }
 }
