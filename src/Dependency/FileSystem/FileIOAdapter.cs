@@ -151,18 +151,20 @@ namespace Siemens.SQLStarter.Dependency.FileSystem
                     m_Logger.LogMessage(Log.LogTypes.MSG_INFORMATION, MethodBase.GetCurrentMethod().Name, "NULL/Empty Summaryfile or text ");
                     return null;
                 }
-                var objReader = new StreamReader(@summaryTxtFilePath);
-                string sLine;
-                while ((sLine = objReader.ReadLine()) != null)
+                using (var objReader = new StreamReader(@summaryTxtFilePath))
                 {
-                    if (sLine.Contains(text))
+                    string sLine;
+                    while ((sLine = objReader.ReadLine()) != null)
                     {
-                        objReader.Close();
-                        return sLine;
+                        if (sLine.Contains(text))
+                        {
+                            objReader.Close();
+                            return sLine;
+                        }
                     }
+                    objReader.Close();
+                    return null;
                 }
-                objReader.Close();
-                return null;
             }
             catch (ArgumentException argEx)
             {
@@ -233,7 +235,7 @@ namespace Siemens.SQLStarter.Dependency.FileSystem
             {
                 if (!string.IsNullOrEmpty(directoryPath))
                 {
-                    return Directory.GetParent(directoryPath).FullName;
+                    return Directory.GetParent(directoryPath)?.FullName;
                 }
 
                 m_Logger.LogMessage(Log.LogTypes.MSG_INFORMATION, MethodBase.GetCurrentMethod().Name, "Empty/NULL Directory path");
@@ -584,7 +586,7 @@ namespace Siemens.SQLStarter.Dependency.FileSystem
                     // set file attributes
                     attributes &= ~FileAttributes.ReadOnly;
                     File.SetAttributes(filePath, attributes);
-                    m_Logger.LogMessage(Log.LogTypes.MSG_INFORMATION, "The file is no longer Read Only", filePath);
+                    m_Logger.LogMessage(Log.LogTypes.MSG_INFORMATION, MethodBase.GetCurrentMethod().Name, "The file is no longer Read Only : " + filePath);
                 }
                 else
                 {

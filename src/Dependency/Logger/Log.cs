@@ -159,7 +159,7 @@ namespace Siemens.SQLStarter.Dependency.Logger
 
                 logFileStatus = LogMessage(consolidatedMsg, false);
                 //writing to the log file failed, so the message goes to the master log file
-                if (logFileStatus != (uint)Log.ExceptionValues.EXCEPTION_IO)
+                if (logFileStatus != ERROR_SUCCESS)
                 {
                     m_MasterLogFilePath = SetMasterLogFilePath();
                     Init(m_MasterLogFilePath, "Master Log File", m_OSMajorVersion, m_iLoggingLevel);
@@ -261,6 +261,13 @@ namespace Siemens.SQLStarter.Dependency.Logger
             catch (IOException)
             {
                 logFileStatus = (uint)Log.ExceptionValues.EXCEPTION_IO;
+            }
+            finally
+            {
+                if (logfile != null)
+                {
+                    logfile.Close();
+                }
             }
             return logFileStatus;
         }
@@ -518,7 +525,7 @@ namespace Siemens.SQLStarter.Dependency.Logger
 
         private enum ExceptionValues
         {
-            EXCEPTION_IO = 0,
+            EXCEPTION_IO = 1,
             EXCEPTION_SECUTITY,
             EXCEPTION_UNAUTHORIZEDACCESS,
             EXCEPTION_NOTSUPPORTED,

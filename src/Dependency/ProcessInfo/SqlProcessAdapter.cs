@@ -38,22 +38,24 @@ namespace Siemens.SQLStarter.Dependency.ProcessInfo
                       m_Logger.LogMessage(LogTypes.MSG_INFORMATION, MethodBase.GetCurrentMethod().Name,
                                         "CommandLine :   " + fileName);
 
-                      var process = new Process();
-                      var startInfo = new ProcessStartInfo(fileName.Trim('"'))
-                      {
-                          Arguments = commandLineParams,
-                          WindowStyle = ProcessWindowStyle.Hidden,
-                          CreateNoWindow = true,
-                          UseShellExecute = false
-                      };
-                      process.StartInfo = startInfo;
+                      using (var process = new Process())
+                        {
+                            var startInfo = new ProcessStartInfo(fileName.Trim('"'))
+                            {
+                                Arguments = commandLineParams,
+                                WindowStyle = ProcessWindowStyle.Hidden,
+                                CreateNoWindow = true,
+                                UseShellExecute = false
+                            };
+                            process.StartInfo = startInfo;
 
-                      process.Start();
-                      process.WaitForExit();
+                            process.Start();
+                            process.WaitForExit();
 
-                      m_Logger.LogMessage(LogTypes.MSG_INFORMATION, MethodBase.GetCurrentMethod().Name,
-                                          "Process Exit Code  :   " + process.ExitCode);
-                      return process.ExitCode;
+                            m_Logger.LogMessage(LogTypes.MSG_INFORMATION, MethodBase.GetCurrentMethod().Name,
+                                                "Process Exit Code  :   " + process.ExitCode);
+                            return process.ExitCode;
+                        }
                   }
                 catch (global::System.ComponentModel.Win32Exception e)
                   {

@@ -177,21 +177,22 @@ namespace Siemens.SQLStarter.Dependency.RegistryInfo
                                                     : RegistryView.Registry32;
 
                     //Checking in Dictionary whether given rootreg exists.
-                    RegistryKey registryKey = RegistryKey.OpenBaseKey(m_RegistryHiveDictionary.TryGetValue(rootReg, out rootRegHive)
+                    using (RegistryKey registryKey = RegistryKey.OpenBaseKey(m_RegistryHiveDictionary.TryGetValue(rootReg, out rootRegHive)
                                                     ? rootRegHive
-                                                    : RegistryHive.LocalMachine, registryView).CreateSubKey(subKey);
-
-                    if (registryKey != null)
+                                                    : RegistryHive.LocalMachine, registryView).CreateSubKey(subKey))
                     {
-                        registryKey.SetValue(regKey, regValue);
-                        m_Logger.LogMessage(Log.LogTypes.MSG_INFORMATION, MethodBase.GetCurrentMethod().Name,
-                            "Setting Registry " + regKey + "=" + regValue + " in " + subKey);
+                        if (registryKey != null)
+                        {
+                            registryKey.SetValue(regKey, regValue);
+                            m_Logger.LogMessage(Log.LogTypes.MSG_INFORMATION, MethodBase.GetCurrentMethod().Name,
+                                "Setting Registry " + regKey + "=" + regValue + " in " + subKey);
+                        }
+                        else
+                            m_Logger.LogMessage(Log.LogTypes.MSG_INFORMATION,
+                                MethodBase.GetCurrentMethod().Name,
+                                "Registry value " + regValue + " could not be set to the Key \"" + regKey +
+                                "\" in " + subKey + " in " + rootReg + " - NULL subKey");
                     }
-                    else
-                        m_Logger.LogMessage(Log.LogTypes.MSG_INFORMATION,
-                            MethodBase.GetCurrentMethod().Name,
-                            "Registry value " + regValue + " could not be set to the Key \"" + regKey +
-                            "\" in " + subKey + " in " + rootReg + " - NULL subKey");
                 }
                 else
                 {
@@ -481,7 +482,7 @@ namespace Siemens.SQLStarter.Dependency.RegistryInfo
         {
             try
             {
-                return registryKey.OpenSubKey(subKey);
+                return registryKey?.OpenSubKey(subKey);
             }
             catch (ObjectDisposedException ode)
             {
@@ -570,14 +571,16 @@ namespace Siemens.SQLStarter.Dependency.RegistryInfo
                     string sqlServerString = isX86 ? @"SOFTWARE\Wow6432Node\Microsoft\Microsoft SQL Server\" :
                                                 @"Software\Microsoft\Microsoft SQL Server\";
                     RegistryKey localMachineKey = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, registryView);
-                    RegistryKey rootKey = localMachineKey.OpenSubKey(sqlServerString + @"Instance Names\RS");
-                    if (rootKey == null)
-                        return false;
-                    foreach (string valueName in rootKey.GetValueNames())
+                    using (RegistryKey rootKey = localMachineKey.OpenSubKey(sqlServerString + @"Instance Names\RS"))
                     {
-                        if (valueName.Equals(instanceName, StringComparison.InvariantCultureIgnoreCase))
+                        if (rootKey == null)
+                            return false;
+                        foreach (string valueName in rootKey.GetValueNames())
                         {
-                            return true;
+                            if (valueName.Equals(instanceName, StringComparison.InvariantCultureIgnoreCase))
+                            {
+                                return true;
+                            }
                         }
                     }
                 }
