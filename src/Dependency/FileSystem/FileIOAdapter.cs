@@ -158,11 +158,9 @@ namespace Siemens.SQLStarter.Dependency.FileSystem
                     {
                         if (sLine.Contains(text))
                         {
-                            objReader.Close();
                             return sLine;
                         }
                     }
-                    objReader.Close();
                     return null;
                 }
             }

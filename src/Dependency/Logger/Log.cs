@@ -216,7 +216,6 @@ namespace Siemens.SQLStarter.Dependency.Logger
                             logfile.WriteLine("==========================================================================================================");
                         }
                     }
-                    logfile.Close();
                 }
             }
             catch (UnauthorizedAccessException)
