@@ -181,7 +181,9 @@ namespace Siemens.SQLStarter.Tests
             Assert.Equal(0, run.Start(StarterRun.ControlFile("Express_2014", run.Media("EXPRESS2014", "12.0.2000.8", "Express"),
                 "Use_OpFile_Instance=1\r\nUse_OpFilePath=1\r\nDynamicInstance_KeyName=DynamicInstance_ISPH\r\n")));
             Assert.Contains("Writing INSTANCEDIR=\"D:\\SQL\"", run.Log);
-            Assert.Contains("Failed to set the INSTANCEDIR so using default INSTANCEDIR", run.Log);
+            Assert.DoesNotContain("Writting Param Value failed", run.Log);
+            Assert.DoesNotContain("Failed to set the INSTANCEDIR so using default INSTANCEDIR", run.Log);
+            Assert.DoesNotContain("Writting to param file failed", run.Log);
             Assert.Equal("WINCC", run.Registry(@"SOFTWARE\Siemens\SQLServerData\WINCC", "Instance Name"));
             Assert.Equal("Yes", run.Registry(@"SOFTWARE\Siemens\SQLServerData\WINCC", "INFSERVER_INSTANCE (Dynamic Instance Name Used)"));
             Assert.Contains("MSRS12.WINCC", run.Registry(@"SOFTWARE\Siemens\SQLServerData\DynamicInstance_ISPH", "SQLPath"));

@@ -139,6 +139,12 @@ namespace Siemens.SQLStarter.Data
         [DisplayName(Name = "SQLCOLLATION")]
         public string SqlServerCollation { get; set; }
 
+        [DisplayName(Name = "INSTANCEDIR")]
+        public string SqlServerInstanceDir { get; set; }
+
+        [DisplayName(Name = "INSTALLSHAREDDIR")]
+        public string SqlServerInstallSharedDir { get; set; }
+
     }
 
     [DisplayName(Name = "Configuration")]

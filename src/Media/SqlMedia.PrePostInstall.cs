@@ -672,12 +672,12 @@ namespace Siemens.SQLStarter.Media
                 starterConfig.Options.SqlServerInstanceName = newInstanceName;
                 starterConfig.Options.SqlServerInstanceId = newInstanceName;
                 status = m_Ini.WriteParamValue("OPTIONS", "InstanceName", starterConfig.Options.SqlServerInstanceName, initializer.TempControlFile);
-                if (status == 0)
+                if (status < 0)
                 {
                     m_Logger.LogMessage(Log.LogTypes.MSG_ERROR, MethodBase.GetCurrentMethod().Name, "Writting to param file failed");
                 }
                 status = m_Ini.WriteParamValue("OPTIONS", "InstanceId", starterConfig.Options.SqlServerInstanceName, initializer.TempControlFile);
-                if (status == 0)
+                if (status < 0)
                 {
                     m_Logger.LogMessage(Log.LogTypes.MSG_ERROR, MethodBase.GetCurrentMethod().Name, "Writting to param file failed");
                 }
@@ -693,7 +693,7 @@ namespace Siemens.SQLStarter.Media
                 }
             }
             status = m_Ini.WriteParamValue("OPTIONS", "Features", starterConfig.Options.SqlServerFeatures, initializer.TempControlFile);
-            if (status == 0)
+            if (status < 0)
             {
                 m_Logger.LogMessage(Log.LogTypes.MSG_ERROR, MethodBase.GetCurrentMethod().Name, "Writting to param file failed");
             }
